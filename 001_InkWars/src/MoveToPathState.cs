@@ -1,0 +1,47 @@
+using System.Windows.Forms;
+using X3D;
+
+namespace InkWars
+{
+	/// <summary>
+	/// Heads for the closest point on the command's path.
+	/// </summary>
+	public class MoveToPathState : UnitBaseState
+	{
+		public MoveToPathState(UnitStateMachine stateMachine) : base(stateMachine)
+		{
+		}
+
+		protected override void OnStateEntered(enStateMachineState state)
+		{
+			UnitStateMachineState unitState = (UnitStateMachineState)state;
+			// Cleared so the unit counts as off the path until it reaches it.
+			unitState.Unit.OnThePath = false;
+			unitState.Unit.ModelInstance.PlayMotion(unitState.Unit.WalkMotion, enGameForm.CurrentGameMode.CurrentTime, false, 0, 1);
+
+			UpdateTargetAndVelocity(unitState.Unit);
+		}
+
+		protected override bool OnMessageReceived(enStateMachineState state, enAIMessage msg)
+		{
+			if(base.OnMessageReceived(state, msg))
+				return true;
+
+			return false;
+		}
+
+		protected override void OnStateLeft(enStateMachineState state)
+		{
+
+		}
+
+		private void UpdateTargetAndVelocity(Unit unit)
+		{
+			// The cast assumes the current command is a MoveCommand; OnNewCommand sends only Move
+			// and AttackMove here.
+			MoveCommand command = (MoveCommand)unit.CurrentCommand;
+			unit.PathPoint = command.Path.GetClosestPoint(unit.CubeFace, unit.Position);
+			SetVelocity(unit, unit.PathPoint.Vector3);
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+using Microsoft.DirectX;
+
+
+namespace InkWars
+{
+	public class RallyCommand : Command
+	{
+		public RallyCommand(CommandType type) : base(type) {}
+		public RallyCommand(CommandType type, int playerNetworkID, InkColor color, CubeFace face, Vector3 point)
+			: base(type, playerNetworkID, color)
+		{
+			if(type != CommandType.Rally && type != CommandType.Attack)
+				throw new Exception("Invalid type given for RallyCommand");
+		}
+	}
+}

@@ -1,0 +1,82 @@
+using X3D;
+
+namespace InkWars
+{
+    public class SyncMessage : enMessage
+    {
+        private int newUnitIdx = 0;
+        private int objIdx = 0;
+        private int deadObjIdx = 0;
+        private NewUnitData[] newUnits = null;
+        private ObjectData[] objs = null;
+        private int[] deadObjs = null;
+
+        public SyncMessage(Player sender) : base((int) MessageType.Sync, sender)
+        {
+        }
+
+        public SyncMessage(int numNewUnits, int numObjects, int numDeadObjects) : base((int) MessageType.Sync, Player.InteractivePlayer)
+        {
+            newUnits = new NewUnitData[numNewUnits];
+            objs = new ObjectData[numObjects];
+            deadObjs = new int[numDeadObjects];
+        }
+
+        // Called after constructing the message to add a dead unit to the list of updated units
+        public void AddDeadWorldObject(WorldObject obj)
+        {
+            deadObjs[deadObjIdx++] = obj.ID;
+        }
+
+        // Struct for population values for specific player states
+        public struct NewUnitData
+        {
+            public int playerNetworkID;
+            public ushort id;
+            public byte type;
+            public byte faceID;
+            public float x; // must be real values - we don't want to send actual grid coordinates since they'll be different on client runs
+            public float z;
+
+            public NewUnitData(int playerNetworkID, ushort id, byte type, byte faceID, float x, float z)
+            {
+                this.playerNetworkID = playerNetworkID;
+                this.id = id;
+                this.type = type;
+                this.faceID = faceID;
+                this.x = x;
+                this.z = z;
+            }
+        }
+        
+        // Struct for object current state
+        public struct ObjectData
+        {
+            public ushort id;
+            public float x;
+            public float z;
+            public ushort hitpoints;
+            public byte faceID;
+
+            public ObjectData(ushort id, float x, float z, ushort hitpoints, byte faceID)
+            {
+                this.id = id;
+                this.x = x;
+                this.z = z;
+                this.hitpoints = hitpoints;
+                this.faceID = faceID;
+            }
+        }
+
+        // Not used on server - this data comes in through the wire
+        public NewUnitData[] NewUnits { get { return newUnits; } }
+        public ObjectData[] Objects { get { return objs; } }
+        public int[] DeadObjects { get { return deadObjs; } }
+        
+
+        public override unsafe uint CalculateSize()
+        {
+            return base.CalculateSize() + sizeof(int) + (uint)(newUnits.Length * sizeof(NewUnitData)) + sizeof(int) + (uint)(objs.Length * sizeof(ObjectData)) + sizeof(int) + (uint)(deadObjs.Length * sizeof(ushort));
+        }
+    }
+}
