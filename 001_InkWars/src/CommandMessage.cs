@@ -33,11 +33,8 @@ namespace InkWars
             // Write the payload
             bytes += enHelpers.Serialize(ref buffer, frameToExecute);
             
-            // Serialize the command type so we can create the correct command type
+            // The command writes its type first, so we can create the correct command type
             // when deserializing
-            int commandType = (int) command.CommandType;
-            bytes += enHelpers.Serialize(ref buffer, commandType);
-            
             bytes += command.WriteToBuffer(ref buffer);
             return bytes;
         }

@@ -32,7 +32,7 @@ namespace InkWars
 		// Plane representing the face
 		private Microsoft.DirectX.Plane plane;
 
-		// Center of the cube
+		// Center of the face in world space
 		private Microsoft.DirectX.Vector3 center;		
 
 		// The angle a face has in the world when
@@ -81,6 +81,35 @@ namespace InkWars
 		private ArrayList inkWells;
 
 		private ArrayList gasClouds;
+
+		/// <summary>
+		/// Constructor; faceToWorldTransform places the face plane (XZ, centered at the origin) in the world
+		/// </summary>
+		public CubeFace(int id, float size, Plane plane, float doodleRotation, Matrix faceToWorldTransform, float defaultAngle, enTexture doodle)
+		{
+			this.id = id;
+			this.size = size;
+			this.sizeDiv2 = size / 2;
+			this.plane = plane;
+			this.doodleRotation = doodleRotation;
+			this.faceToWorldTransform = faceToWorldTransform;
+			this.invFaceToWorldTransform = Matrix.Invert(faceToWorldTransform);
+			this.defaultAngle = defaultAngle;
+			this.doodle = doodle;
+			this.center = Vector3.TransformCoordinate(new Vector3(0, 0, 0), faceToWorldTransform);
+
+			// Visibility is calculated on the first frame too
+			lastFrameVisibleWasCalculated = uint.MaxValue;
+
+			// One unit list per player, indexed by Player.ID
+			units = new ArrayList[Player.MAX_PLAYERS];
+			for (int i = 0; i < units.Length; i++)
+			{
+				units[i] = new ArrayList(20);
+			}
+			inkWells = new ArrayList(InkWellDefinition.NUM_INK_COLORS);
+			gasClouds = new ArrayList(4);
+		}
 
 		/// <summary>
 		/// Static class initializer

@@ -69,6 +69,42 @@ namespace InkWars
 			stats.NumZombieConversions++;
 		}
 
+		/// <summary>
+		/// Record a unit killed: lost by its owner, killed by the killer's owner
+		/// (both counted by the victim's color)
+		/// </summary>
+		public void RecordDeath(Unit victim, Unit killer)
+		{
+			PlayerStats stats = GetStatsForPlayer(victim.Owner);
+			if (stats != null)
+			{
+				stats.UnitsLost[(int)victim.Color]++;
+			}
+			stats = GetStatsForPlayer(killer.Owner);
+			if (stats != null)
+			{
+				stats.UnitsKilled[(int)victim.Color]++;
+			}
+		}
+
+		/// <summary>
+		/// Record an ink well destroyed: lost by its owner, if any,
+		/// destroyed by the killer's owner (both counted by the well's color)
+		/// </summary>
+		public void RecordInkWellDeath(InkWell inkWell, Unit killer)
+		{
+			PlayerStats stats = (inkWell.Owner == null) ? null : GetStatsForPlayer(inkWell.Owner);
+			if (stats != null)
+			{
+				stats.InkWellsLost[(int)inkWell.Color]++;
+			}
+			stats = GetStatsForPlayer(killer.Owner);
+			if (stats != null)
+			{
+				stats.InkWellsDestroyed[(int)inkWell.Color]++;
+			}
+		}
+
 		public void RecordInkWellCount(Player player, InkColor color, int count, int totalCount)
 		{
 			PlayerStats stats = GetStatsForPlayer(player);

@@ -18,6 +18,12 @@ namespace InkWars
 		{
 		}
 
+		protected override void OnStateEntered(enStateMachineState state)
+		{
+			UnitStateMachineState unitState = (UnitStateMachineState)state;
+			unitState.Unit.ModelInstance.PlayMotion(unitState.Unit.IdleMotion, enGameForm.CurrentGameMode.CurrentTime, false, 0, 1);
+		}
+
 		public override void Update(enStateMachineState state)
 		{
 			UnitStateMachineState unitState = (UnitStateMachineState)state;

@@ -10,6 +10,8 @@ namespace InkWars
 	/// </summary>
 	public class InkWellDefinition
 	{
+		public const int NUM_INK_COLORS = (int)InkColor.NumColors;
+
 		private static InkWellDefinition instance = null;
 
 		public static void Load()

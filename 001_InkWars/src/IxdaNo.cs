@@ -59,6 +59,28 @@ namespace InkWars
 		public Player Winner;
 
 		/*==================================================================================================*\
+		| CONSTRUCTORS & DESTRUCTORS                                                                         |
+		\*==================================================================================================*/
+
+		public IxdaNo(Network network, LoadGameMessage loadGameMessage, GameDifficulty difficulty) : base(network)
+		{
+			instance = this;
+			this.loadGameMessage = loadGameMessage;
+			this.difficulty = difficulty;
+			gameStats = new GameStats(false);
+
+			// No join requests while playing; the game stays paused until every player
+			// has loaded and the start game message arrives
+			Network.IsPlaying = true;
+			Paused = true;
+			showWinnerNotification = true;
+
+			Network.StartGame += new Network.MessageHandler(OnNetworkStartGame);
+			Network.CommandReceived += new Network.MessageHandler(OnNetworkCommandReceived);
+			Network.SessionTerminated += new enNetwork.SessionTerminatedHandler(OnNetworkSessionTerminated);
+		}
+
+		/*==================================================================================================*\
 		| PUBLIC METHODS                                                                                     |
 		\*==================================================================================================*/
 		

@@ -4,7 +4,6 @@ using Microsoft.DirectX.Direct3D;
 using Microsoft.Samples.DirectX.UtilityToolkit;
 using System.Windows.Forms;
 using X3D;
-using X3D.LEGACY;
 
 using XNetwork;
 

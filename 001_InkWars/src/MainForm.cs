@@ -210,14 +210,51 @@ namespace InkWars
 			return new LoadingMode();
 		}
 
+		/// <summary>
+		/// Builds the device from the persisted player settings, then the sound device and, where
+		/// asked for, the DirectInput mouse.
+		/// </summary>
+		protected override void OnInitializeApplication()
+		{
+			PlayerSettings settings = PlayerSettings.Instance;
+
+			// The display mode keeps the adapter's current format, which the options screen
+			// matches the refresh rates against.
+			enDeviceDescription description = new enDeviceDescription();
+			description.AdapterOrdinal = 0;
+			DisplayMode mode = Manager.Adapters[0].CurrentDisplayMode;
+			mode.Width = settings.ScreenWidth;
+			mode.Height = settings.ScreenHeight;
+			mode.RefreshRate = settings.RefreshRate;
+			description.DisplayMode = mode;
+
+			enDeviceSettings deviceSettings = new enDeviceSettings();
+			deviceSettings.Windowed = settings.Windowed;
+
+			// A windowed back buffer takes the client area, so the window gets the chosen size.
+			this.ClientSize = new System.Drawing.Size(settings.ScreenWidth, settings.ScreenHeight);
+
+			ChangeDevice(description, deviceSettings);
+			CreateSoundDevice();
+
+			if (settings.UseDirectInput)
+				CreateDirectInputMouse(settings.MouseSensitivity);
+		}
+
 		protected override void OnInitializeDeviceObjects()
 		{
-			//do nothing
+			defaultCursor = enGameForm.ResourceManager.CreateTexture(new enTextureID("Textures", "Cursor.png", Usage.None));
+			drawCursor = enGameForm.ResourceManager.CreateTexture(new enTextureID("Textures", "DrawCursor.png", Usage.None));
+			// One create cursor per ink colour, named after the colour like the command circles.
+			for (int i=0; i<InkWellDefinition.NUM_INK_COLORS; i++ )
+				createCursors[i] = enGameForm.ResourceManager.CreateTexture(new enTextureID("Textures", String.Format("{0}CreateCursor.png", (InkColor)i), Usage.None));
 		}
 
 		protected override void OnRestoreDeviceObjects()
 		{
-			//do nothing
+			// The engine draws its own cursor only for the DirectInput mouse, which moves it.
+			if (PlayerSettings.Instance.UseDirectInput)
+				base.OnRestoreDeviceObjects();
 		}
 
 		protected override void OnDeleteDeviceObjects()

@@ -22,6 +22,33 @@ namespace InkWars
 			UpdateTargetAndVelocity(unitState.Unit);
 		}
 
+		/// <summary>
+		/// Once within reach of the closest path point the unit is on the path and follows it
+		/// (state 4). An attack-move stops for the enemies on the way.
+		/// </summary>
+		public override void Update(enStateMachineState state)
+		{
+			UnitStateMachineState unitState = (UnitStateMachineState)state;
+			if(unitState.Unit.IsDead)
+				return;
+
+			// Check whether we need to interrupt our current state because of a new command
+			if(FindApplicableCommand(unitState.Unit) != null)
+			{
+				unitState.Unit.StateMachine.SwitchToState(state, 0);
+				return;
+			}
+			if((unitState.Unit.CurrentCommand.Type == CommandType.AttackMove) && FindTarget(unitState.Unit, state))
+				return;
+
+			UpdateTargetAndVelocity(unitState.Unit);
+			if((unitState.Unit.Position - unitState.Unit.PathPoint.Vector3).LengthSq() <= Unit.CLOSE_ENOUGH_FOR_PATHS_SQUARED)
+			{
+				unitState.Unit.OnThePath = true;
+				unitState.Unit.StateMachine.SwitchToState(state, 4);
+			}
+		}
+
 		protected override bool OnMessageReceived(enStateMachineState state, enAIMessage msg)
 		{
 			if(base.OnMessageReceived(state, msg))

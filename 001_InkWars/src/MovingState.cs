@@ -1,10 +1,12 @@
 using System.Windows.Forms;
+using Microsoft.DirectX;
 using X3D;
 
 namespace InkWars
 {
 	/// <summary>
-	/// Entered from StationaryState when a pirate pushes; for now it only handles damage.
+	/// Entered from StationaryState when a pirate pushes; InkWellBaseState.Update moves the well
+	/// and returns it to StationaryState when the pushing stops.
 	/// </summary>
 	public class MovingState : InkWellBaseState
 	{
@@ -15,7 +17,9 @@ namespace InkWars
 
 		protected override void OnStateEntered(enStateMachineState state)
 		{
-
+			InkWell inkWell = ((InkWellStateMachineState)state).InkWell;
+			if(inkWell.PushSound != null)
+				inkWell.PushSound.Play(Vector3.TransformCoordinate(inkWell.Position, inkWell.CubeFace.FaceToWorldTransform));
 		}
 
 		protected override bool OnMessageReceived(enStateMachineState state, enAIMessage msg)

@@ -35,6 +35,42 @@ namespace InkWars
 			SetVelocity(stateMachineState.Pirate, GetInkWellTarget(stateMachineState.Pirate));
 		}
 
+		// Updates the unit
+		public override void Update(enStateMachineState state)
+		{
+			// InkWellBaseState moves the pushed well toward the path point and hands it to the
+			// pushers' player; here the pirate keeps behind the well and moves the path point on.
+			// The push ends at the end of the path or where the path leaves the well's face.
+			PirateStateMachineState stateMachineState = (PirateStateMachineState) state;
+			PirateUnit pirate = stateMachineState.Pirate;
+
+			// If we are already dead, don't bother with this garbage
+			if (pirate.IsDead)
+				return;
+
+			enAIObject aiObject = pirate;
+			// A dead ink well, a well on another face or a new command: go back to idle
+			if (pirate.CurrentTargetInkWell.IsDead || pirate.CubeFace.ID != pirate.CurrentTargetInkWell.CubeFace.ID ||
+				FindApplicableCommand(pirate) != null)
+			{
+				aiObject.StateMachine.SwitchToState(state, (int)UnitStateMachineState.IDLE);
+				return;
+			}
+
+			UnitPath path = ((MoveCommand) pirate.CurrentCommand).Path;
+			while ((pirate.CurrentTargetInkWell.Position - pirate.PathPoint.Vector3).LengthSq() <= Unit.CLOSE_ENOUGH_FOR_PATHS_SQUARED)
+			{
+				if (path.GetNextPoint(pirate.PathPoint) == null || pirate.PathPoint.Face.ID != pirate.CubeFace.ID)
+				{
+					aiObject.StateMachine.SwitchToState(state, (int)UnitStateMachineState.IDLE);
+					return;
+				}
+			}
+
+			// Head for the far side of the ink well
+			SetVelocity(pirate, GetInkWellTarget(pirate));
+		}
+
 		// Set our rotation matrix
 		protected override void SetRotationMatrix(Unit unit)
 		{

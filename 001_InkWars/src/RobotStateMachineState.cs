@@ -16,6 +16,14 @@ namespace InkWars
 		}
 		
 		public RobotUnit Robot { get { return robot; } }
+
+		/// <summary>
+		/// Forgets the sideways direction chosen for going around obstacles.
+		/// </summary>
+		public void ResetTangentalVelocity()
+		{
+			TangentalVelocity = new Microsoft.DirectX.Vector3();
+		}
 		public override Unit Unit { get { return robot; } }
 	}
 }

@@ -14,6 +14,9 @@ namespace InkWars
 		| PUBLIC FIELDS                                                                                      |
 		\*==================================================================================================*/
 		
+		// Values of StartGameHUD.mode when the menu quits into another mode
+		public const int MODE_START_CREATE_MULTIPLAYER = 2, MODE_START_PLAY_MULTIPLAYER = 3, MODE_INSTRUCTIONS = 4, MODE_START_SKIRMISH = 5;
+
 		static StartGameMode instance = null;
 		/// <summary>
 		/// Set by the constructor, so it holds the most recently constructed start mode and is null

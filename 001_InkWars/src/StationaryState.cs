@@ -14,6 +14,12 @@ namespace InkWars
 
 		}
 
+		protected override void OnStateEntered(enStateMachineState state)
+		{
+			InkWell inkWell = ((InkWellStateMachineState)state).InkWell;
+			inkWell.ModelInstance.PlayMotion(inkWell.IdleMotion, enGameForm.CurrentGameMode.CurrentTime, false);
+		}
+
 		public override void Update(enStateMachineState state)
 		{
 			base.Update(state);

@@ -1,3 +1,4 @@
+using System;
 using X3D;
 
 namespace InkWars
@@ -26,6 +27,18 @@ namespace InkWars
         public void AddDeadWorldObject(WorldObject obj)
         {
             deadObjs[deadObjIdx++] = obj.ID;
+        }
+
+        // Called after constructing the message to add a unit made since the last sync
+        public void AddNewUnit(Unit unit)
+        {
+            newUnits[newUnitIdx++] = new NewUnitData(unit.Owner.NetworkID, (ushort) unit.ID, (byte) unit.Type, (byte) unit.CubeFace.ID, unit.Position.X, unit.Position.Z);
+        }
+
+        // Called after constructing the message to add the current state of an object
+        public void AddWorldObject(WorldObject obj)
+        {
+            objs[objIdx++] = new ObjectData((ushort) obj.ID, obj.Position.X, obj.Position.Z, (ushort) Math.Ceiling(obj.HitPoints), (byte) obj.CubeFace.ID);
         }
 
         // Struct for population values for specific player states
@@ -77,6 +90,59 @@ namespace InkWars
         public override unsafe uint CalculateSize()
         {
             return base.CalculateSize() + sizeof(int) + (uint)(newUnits.Length * sizeof(NewUnitData)) + sizeof(int) + (uint)(objs.Length * sizeof(ObjectData)) + sizeof(int) + (uint)(deadObjs.Length * sizeof(ushort));
+        }
+
+        // Each array goes as its length followed by the structs as they are in memory; dead IDs go as ushorts
+        public override unsafe uint WriteToBuffer(ref IntPtr buffer)
+        {
+            uint bytes = base.WriteToBuffer(ref buffer);
+
+            bytes += enHelpers.Serialize(ref buffer, newUnits.Length);
+            NewUnitData* newUnit = (NewUnitData*) buffer;
+            for (int i = 0; i < newUnits.Length; i++)
+                *newUnit++ = newUnits[i];
+            buffer = (IntPtr) newUnit;
+
+            bytes += enHelpers.Serialize(ref buffer, objs.Length);
+            ObjectData* obj = (ObjectData*) buffer;
+            for (int i = 0; i < objs.Length; i++)
+                *obj++ = objs[i];
+            buffer = (IntPtr) obj;
+
+            bytes += enHelpers.Serialize(ref buffer, deadObjs.Length);
+            ushort* deadObj = (ushort*) buffer;
+            for (int i = 0; i < deadObjs.Length; i++)
+                *deadObj++ = (ushort) deadObjs[i];
+            buffer = (IntPtr) deadObj;
+
+            return bytes + (uint)(newUnits.Length * sizeof(NewUnitData) + objs.Length * sizeof(ObjectData) + deadObjs.Length * sizeof(ushort));
+        }
+
+        public override unsafe uint ReadFromBuffer(ref IntPtr buffer)
+        {
+            int count = 0;
+            uint bytes = enHelpers.Deserialize(ref buffer, ref count);
+            newUnits = new NewUnitData[count];
+            NewUnitData* newUnit = (NewUnitData*) buffer;
+            for (int i = 0; i < count; i++)
+                newUnits[i] = *newUnit++;
+            buffer = (IntPtr) newUnit;
+
+            bytes += enHelpers.Deserialize(ref buffer, ref count);
+            objs = new ObjectData[count];
+            ObjectData* obj = (ObjectData*) buffer;
+            for (int i = 0; i < count; i++)
+                objs[i] = *obj++;
+            buffer = (IntPtr) obj;
+
+            bytes += enHelpers.Deserialize(ref buffer, ref count);
+            deadObjs = new int[count];
+            ushort* deadObj = (ushort*) buffer;
+            for (int i = 0; i < count; i++)
+                deadObjs[i] = *deadObj++;
+            buffer = (IntPtr) deadObj;
+
+            return bytes + (uint)(newUnits.Length * sizeof(NewUnitData) + objs.Length * sizeof(ObjectData) + deadObjs.Length * sizeof(ushort));
         }
     }
 }

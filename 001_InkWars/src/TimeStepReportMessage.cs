@@ -21,13 +21,13 @@ namespace InkWars
 		/// Constructor used when the message is received.
 		/// </summary>
 		public TimeStepReportMessage(Player sender) :
-			base((int)enMessageIDs.TIME_STEP_REPORT, sender) {}
+			base((int)MessageType.TimeStepReport, sender) {}
 
 		/// <summary>
 		/// Constructor used for sending messages.
 		/// </summary>
 		public TimeStepReportMessage(float minTimeStep) :
-			base((int)enMessageIDs.TIME_STEP_REPORT, Player.InteractivePlayer)
+			base((int)MessageType.TimeStepReport, Player.InteractivePlayer)
 		{
 			this.minTimeStep = minTimeStep;
 		}

@@ -19,13 +19,13 @@ namespace InkWars
 		/// Constructor used when the message is received.
 		/// </summary>
 		public TimeStepUpdateMessage(Player sender) :
-			base((int)enMessageIDs.TIME_STEP_UPDATE, sender) {}
+			base((int)MessageType.TimeStepUpdate, sender) {}
 
 		/// <summary>
 		/// Constructor used for sending messages.
 		/// </summary>
 		public TimeStepUpdateMessage(uint frameToChange, float newTimeStep, int newFrameDelay) :
-			base((int)enMessageIDs.TIME_STEP_UPDATE, Player.InteractivePlayer)
+			base((int)MessageType.TimeStepUpdate, Player.InteractivePlayer)
 		{
 			this.frameToChange = frameToChange;
 			this.newTimeStep = newTimeStep;

@@ -39,6 +39,9 @@ namespace InkWars
 																 InkColor.Yellow
 															 };
 
+		// The state in which an enemy ninja can be seen and attacked (the attack state, see AttackState.Update)
+		public enum UnitState : int { GoToPosition = 2 }
+
 		// Our unit type (e.g. Pirate, Ninja, Zombie)
 		private UnitType type;
 		
@@ -288,7 +291,7 @@ namespace InkWars
 
 		// The specialized behaviors of the unit types are handled by states, so this retrieves the 
 		// appropriate state based on the unit's type
-		public abstract void SetStateMachineState(enStateMachineState state);
+		public abstract override void SetStateMachineState(enStateMachineState state);
 		
 		// Motions
 		public enMotion WalkMotion {get {return walkMotion;}}

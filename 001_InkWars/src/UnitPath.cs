@@ -265,16 +265,16 @@ namespace InkWars
 		}
 		public virtual uint ReadFromBuffer(ref IntPtr buffer)
 		{
-			int numPoints;
-			uint read = enHelpers.Deserialize(ref buffer, out numPoints);
+			int numPoints = 0;
+			uint read = enHelpers.Deserialize(ref buffer, ref numPoints);
 			for(int i = 0; i < numPoints; i++)
 			{
-				byte faceID;
-				float x, y, z;
-				read += enHelpers.Deserialize(ref buffer, out faceID);
-				read += enHelpers.Deserialize(ref buffer, out x);
-				read += enHelpers.Deserialize(ref buffer, out y);
-				read += enHelpers.Deserialize(ref buffer, out z);
+				byte faceID = 0;
+				float x = 0, y = 0, z = 0;
+				read += enHelpers.Deserialize(ref buffer, ref faceID);
+				read += enHelpers.Deserialize(ref buffer, ref x);
+				read += enHelpers.Deserialize(ref buffer, ref y);
+				read += enHelpers.Deserialize(ref buffer, ref z);
 				if(faceID >= 6)
 					throw new Exception("Invalid face ID in path data");
 				AddPoint(World.Instance.Faces[faceID], new Vector3(x, y, z));

@@ -23,13 +23,13 @@ namespace InkWars
 		/// Constructor used when the message is received.
 		/// </summary>
 		public UpdatePlayerMessage(Player sender) :
-			base((int)enMessageIDs.UPDATE_PLAYER, sender) {}
+			base((int)MessageType.UpdatePlayer, sender) {}
 
 		/// <summary>
 		/// Constructor used for sending messages.
 		/// </summary>
 		public UpdatePlayerMessage(int networkID, string name) :
-			base((int)enMessageIDs.UPDATE_PLAYER, Player.InteractivePlayer)
+			base((int)MessageType.UpdatePlayer, Player.InteractivePlayer)
 		{
 			this.networkID = networkID;
 			this.name = name;

@@ -19,13 +19,13 @@ namespace InkWars
 		/// Constructor used when the message is received.
 		/// </summary>
 		public WelcomeMessage(Player sender) :
-			base((int)enMessageIDs.WELCOME, sender) {}
+			base((int)MessageType.Welcome, sender) {}
 
 		/// <summary>
 		/// Constructor used for sending messages.
 		/// </summary>
 		public WelcomeMessage(int hostNetworkID, int yourNetworkID) :
-			base((int)enMessageIDs.WELCOME, Player.InteractivePlayer)
+			base((int)MessageType.Welcome, Player.InteractivePlayer)
 		{
 			this.hostNetworkID = hostNetworkID;
 			this.yourNetworkID = yourNetworkID;

@@ -7,6 +7,11 @@ namespace X3D
     /// </summary>
     public class enAIMessage
     {
+        // message types shared by the game's AI states
+        public const int MSG_UNIT_ENGAGED = 0;
+        public const int MSG_PLAYER_DAMAGE = 1;
+        public const int MSG_UNIT_ATTACK = 2;
+
        /// <summary>
        /// Plain holder of a sender, an integer message type and an untyped payload; nothing here
        /// validates or copies any of them.

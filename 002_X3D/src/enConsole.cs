@@ -10,7 +10,7 @@ using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX.Direct3DX;
 
-using X3D.Rendering;
+using Font = Microsoft.DirectX.Direct3D.Font;
 
 
 namespace X3D
@@ -195,11 +195,46 @@ namespace X3D
 			instance.commandTable[command] = new TableEntry( cmdID, handler );
 		}
 
+		/// <summary>
+		/// Both windows start hidden at the top left, the debug window under the command window.
+		/// </summary>
+		private enConsole()
+		{
+			instance = this;
+
+			commandWindowRect = new RectangleF( 10.0f, 10.0f, 600.0f, 200.0f );
+			debugWindowRect = new RectangleF( 10.0f, 220.0f, 600.0f, 200.0f );
+
+			RegisterCommandHandler	handler = new RegisterCommandHandler( CommandHandler );
+			RegisterCommand( "ShowDebugWindow", enConsoleCommand.ShowDebugWindow, handler );
+			RegisterCommand( "CommandWindowRect", enConsoleCommand.CommandWindowRect, handler );
+			RegisterCommand( "DebugWindowRect", enConsoleCommand.DebugWindowRect, handler );
+		}
+
 		internal static void	Initialize()
 		{
 			// Repeated calls do nothing once an instance exists.
 			if ( instance == null )
 				new enConsole();
+		}
+
+		/// <summary>
+		/// The buffers are in the managed pool, so they survive a device reset and are freed only in
+		/// DeleteDeviceObjects.
+		/// </summary>
+		internal static void	InitializeDeviceObjects()
+		{
+			Device	device = enGameForm.Device.D3DDevice;
+
+			// Panel corners then line end points; 6 indices for the two panel triangles and 2 per line
+			instance.commandVB = new VertexBuffer( typeof( CustomVertex.TransformedColored ), NUM_COMMAND_VERTS, device, 0, CustomVertex.TransformedColored.Format, Pool.Managed );
+			instance.commandIB = new IndexBuffer( typeof( short ), 6 + 2 * NUM_COMMAND_LINES, device, 0, Pool.Managed );
+
+			instance.debugVB = new VertexBuffer( typeof( CustomVertex.TransformedColored ), NUM_DEBUG_VERTS, device, 0, CustomVertex.TransformedColored.Format, Pool.Managed );
+			instance.debugIB = new IndexBuffer( typeof( short ), 6 + 2 * NUM_DEBUG_LINES, device, 0, Pool.Managed );
+
+			instance.SetupCommandVB();
+			instance.SetupDebugVB();
 		}
 
 		internal static void	RestoreDeviceObjects()

@@ -349,6 +349,24 @@ namespace X3D
 			}
 		}
 
+		/// <summary>
+		/// Starts the DirectInput mouse: its thread turns moves, scaled by the sensitivity, and
+		/// button changes into the same On* mouse calls the form's own events make. The device
+		/// is acquired on activation.
+		/// </summary>
+		protected void CreateDirectInputMouse(float sensitivity)
+		{
+			m_mouseSensitivity = sensitivity;
+			m_inputDevice = new Microsoft.DirectX.DirectInput.Device(SystemGuid.Mouse);
+			m_inputDevice.SetDataFormat(DeviceDataFormat.Mouse);
+			m_inputDevice.SetCooperativeLevel(this, CooperativeLevelFlags.Foreground | CooperativeLevelFlags.NonExclusive);
+			m_inputDevice.SetEventNotification(m_inputEvent);
+
+			m_inputThread = new Thread(new ThreadStart(DirectInputMouseThread));
+			m_inputThread.IsBackground = true;
+			m_inputThread.Start();
+		}
+
 		private void DestroyDirectInput()
 		{
 			m_cursorVB.Dispose();

@@ -62,8 +62,8 @@ namespace X3D
 		public static uint GetStringSize(string str)
 		{
 			// The 4-byte length prefix plus 2 bytes per UTF-16 char. For example, "abc" takes 10
-			// bytes.
-			return (uint)(4 + str.Length * 2);
+			// bytes; null takes the prefix alone.
+			return (uint)(4 + (str == null ? 0 : str.Length * 2));
 		}
 		public static uint GetArraySize(int[] array)
 		{
@@ -149,10 +149,10 @@ namespace X3D
 		/// </summary>
 		public uint ReadFromBuffer(ref IntPtr buffer)
 		{
-			uint size = enHelpers.Deserialize(ref buffer, out sessionName);
-			size += enHelpers.Deserialize(ref buffer, out password);
-			size += enHelpers.Deserialize(ref buffer, out maxPlayers);
-			size += enHelpers.Deserialize(ref buffer, out numPlayers);
+			uint size = enHelpers.Deserialize(ref buffer, ref sessionName);
+			size += enHelpers.Deserialize(ref buffer, ref password);
+			size += enHelpers.Deserialize(ref buffer, ref maxPlayers);
+			size += enHelpers.Deserialize(ref buffer, ref numPlayers);
 			return size;
 		}
 

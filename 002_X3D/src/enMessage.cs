@@ -38,9 +38,9 @@ namespace X3D
 		}
 		public uint ReadFromBuffer(ref IntPtr buffer)
 		{
-			uint size = enHelpers.Deserialize(ref buffer, out ip);
-			size += enHelpers.Deserialize(ref buffer, out AcceptIt);
-			size += enHelpers.Deserialize(ref buffer, out RejectionReason);
+			uint size = enHelpers.Deserialize(ref buffer, ref ip);
+			size += enHelpers.Deserialize(ref buffer, ref AcceptIt);
+			size += enHelpers.Deserialize(ref buffer, ref RejectionReason);
 			return size;
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Text;
 using DirectXHelpers = Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
@@ -123,6 +124,66 @@ namespace X3D {
 			}
 		}
 
+		// Model file, read with a BinaryReader (little-endian):
+		//   float[4]	bounding sphere center X, Y, Z and radius
+		//   float		height
+		//   float		origin height (how far the model's origin sits above the ground)
+		//   int		number of subsets, then per subset:
+		//				int FaceStart, FaceCount, VertexStart, VertexCount (its attribute range)
+		//				float[4] diffuse color and float[4] ambient color (r, g, b, a)
+		//				string texture file in the Textures directory, "" for none
+		//   int		number of indices, then the 16-bit indices, 3 per face
+		//   int		number of motions, then per motion its name and its file in the
+		//				model's directory
+		// Strings are BinaryWriter strings: 7-bit encoded length, then the ASCII chars. The
+		// vertices are in the motion files, a full set per key frame.
+		internal override void Load(Stream stream) {
+			BinaryReader reader = new BinaryReader(stream, Encoding.ASCII);
+			boundingSphere = new enSphere(new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle()),
+				reader.ReadSingle());
+			height = reader.ReadSingle();
+			originHeight = reader.ReadSingle();
+
+			int numSubsets = reader.ReadInt32();
+			attributeTable = new AttributeRange[numSubsets];
+			materials = new Material[numSubsets];
+			textures = new enTexture[numSubsets];
+			for (int i = 0; i < numSubsets; i++) {
+				attributeTable[i].FaceStart = reader.ReadInt32();
+				attributeTable[i].FaceCount = reader.ReadInt32();
+				attributeTable[i].VertexStart = reader.ReadInt32();
+				attributeTable[i].VertexCount = reader.ReadInt32();
+				materials[i].DiffuseColor = new ColorValue(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle(),
+					reader.ReadSingle());
+				materials[i].AmbientColor = new ColorValue(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle(),
+					reader.ReadSingle());
+				string textureFile = reader.ReadString();
+				if (textureFile.Length > 0) {
+					textures[i] = enGameForm.ResourceManager.CreateTexture(new enTextureID("Textures", textureFile));
+				}
+			}
+
+			int numIndices = reader.ReadInt32();
+			indexBuffer = new IndexBuffer(typeof(short), numIndices, enGameForm.Device.D3DDevice, 0, Pool.Managed);
+			short[] indices = (short[])indexBuffer.Lock(0, 0);
+			try {
+				for (int i = 0; i < numIndices; i++) {
+					indices[i] = reader.ReadInt16();
+				}
+			}
+			finally {
+				indexBuffer.Unlock();
+			}
+
+			int numMotions = reader.ReadInt32();
+			motionTable = new Hashtable(numMotions);
+			for (int i = 0; i < numMotions; i++) {
+				string motionName = reader.ReadString();
+				motionTable[motionName] = reader.ReadString();
+			}
+			base.Load(stream);
+		}
+
 		internal override void Unload() {
 			base.Unload();
 			enHelpers.SafeRelease(textures);
@@ -141,7 +202,11 @@ namespace X3D {
 		public enum DrawFlags {
 			SortInstances 	= 1 << 0,
 			UseTexture	= 1 << 1,
-			UseMaterial	= 1 << 2
+			UseMaterial	= 1 << 2,
+			Large		= 1 << 3,
+			PreventSorting	= 1 << 4,
+			SetWorldTransforms	= 1 << 5,
+			SetDevice	= 1 << 6
 		}
 
 		//  instances management: draw instances

@@ -10,31 +10,40 @@ using System.Security;
 /// </summary>
 internal class Module {
 #region Definitions
+    [DllImport("RakNet", EntryPoint = "RakNet_new")]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* @new(uint p0);
+    [DllImport("RakNet")]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void DestroyRakPeerInterface(RakPeerInterface* p0);
+    [DllImport("RakNet", EntryPoint = "RakNet_delete")]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void delete(void* p0);
+    [DllImport("RakNet")]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void BitStreamDestructor(RakNet.BitStream* p0);
+    [DllImport("RakNet")]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void Sleep(uint p0);
+    [DllImport("RakNet", EntryPoint = "RakNet_strlen")]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint strlen(sbyte* p0);
+    [DllImport("RakNet")]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [SpecialName]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe RakNet.BitStream* BitStreamConstructor(RakNet.BitStream* p0);
+    [DllImport("RakNet")]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe RakPeerInterface* GetRakPeerInterface();
+    [DllImport("RakNet")]
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe int NativeInvoke(void* p0, uint p1, void* p2);

@@ -6,7 +6,6 @@ using System.Drawing;
 //DirectX Using Statements
 using Microsoft.Samples.DirectX.UtilityToolkit;
 
-using Properties = InkWars.Properties;
 using DX = Microsoft.DirectX;
 using XD = Microsoft.DirectX.Direct3D;
 

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 //DirectX Using Statements
 using Microsoft.Samples.DirectX.UtilityToolkit;
 
-using Properties = InkWars.Properties;
 using DX = Microsoft.DirectX;
 using XD = Microsoft.DirectX.Direct3D;
 using Button = Microsoft.Samples.DirectX.UtilityToolkit.Button;

@@ -8,7 +8,10 @@ using Microsoft.Samples.DirectX.UtilityToolkit;
 using XNetwork;
 using X3D;
 using InkWars;
-using InkWars.Command_Ink;
+using Button = Microsoft.Samples.DirectX.UtilityToolkit.Button;
+using ComboBox = Microsoft.Samples.DirectX.UtilityToolkit.ComboBox;
+using RadioButton = Microsoft.Samples.DirectX.UtilityToolkit.RadioButton;
+using ListBox = Microsoft.Samples.DirectX.UtilityToolkit.ListBox;
 
 namespace InkWars.User_Interfaces
 {

@@ -109,9 +109,9 @@ public abstract partial class enNetwork : enDisposableObject {
         this.joinResponse           = null;
         // GetNextID hands out the current value and then decrements, so clients get -1, -2, -3 and
         // so on.
-        this.nextID                 = -1; // Server ID goes on the grid at 0, so -1
-                                          // will be the ID assigned for the first
-                                          // client that connects.
+        this.nextID                 = -1; // The host takes HostID and 0 means all
+                                          // players, so -1 will be the ID assigned for
+                                          // the first client that connects.
 
         this.playerConnected        = null;
         this.playerDropped          = null;
