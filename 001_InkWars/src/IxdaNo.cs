@@ -69,6 +69,10 @@ namespace InkWars
 			this.difficulty = difficulty;
 			gameStats = new GameStats(false);
 
+			// A fixed step: the start game message sets it and time step messages change it
+			// on every peer in the same frame
+			lockFPS = true;
+
 			// No join requests while playing; the game stays paused until every player
 			// has loaded and the start game message arrives
 			Network.IsPlaying = true;

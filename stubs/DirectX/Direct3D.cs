@@ -254,11 +254,11 @@ namespace Microsoft.DirectX.Direct3D
 
 	public class Effect : IDisposable
 	{
-		/// <summary>Nothing is compiled: an effect text without a technique is the only error (null is returned).</summary>
+		/// <summary>Nothing is compiled, so there are no errors.</summary>
 		public static Effect FromStream(Device device, Stream stream, string[] preprocessorDefines, object includeFile, string skipConstants, ShaderFlags flags, EffectPool pool, out string compilationErrors)
 		{
-			compilationErrors = new StreamReader(stream).ReadToEnd().Contains("technique") ? null : "no technique in the effect";
-			return compilationErrors == null ? new Effect() : null;
+			compilationErrors = null;
+			return new Effect();
 		}
 		public EffectHandle Technique { get; set; }
 		public EffectHandle GetParameter(EffectHandle parameter, string name) { return name; }

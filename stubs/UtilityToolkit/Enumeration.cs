@@ -30,9 +30,8 @@ namespace Microsoft.Samples.DirectX.UtilityToolkit
 			EnumAdapterInformation info = (EnumAdapterInformation)adapters[adapterOrdinal];
 			if (info == null)
 			{
-				// The stand-in reports one mode per adapter: the one the screen is in.
 				info = new EnumAdapterInformation();
-				info.displayModeList.Add(Manager.Adapters[(int)adapterOrdinal].CurrentDisplayMode);
+				info.displayModeList.AddRange(Manager.Adapters[(int)adapterOrdinal].SupportedDisplayModes);
 				adapters[adapterOrdinal] = info;
 			}
 			return info;

@@ -1,0 +1,132 @@
+using System.IO;
+using System.Windows.Forms;
+using InkWars;
+using X3D;
+using Xunit;
+
+// One test a job (shared/jobs.md), each a user's run of the program; positions are the 1280x1024 defaults.
+[Collection("Game")]
+public class JobTests
+{
+	const char Esc = (char)27;
+
+	[Fact]
+	public void StartShowsTheMenuAndQuitWritesTheSettings()
+	{
+		GameRun game = GameRun.Launch();
+		Assert.Equal("StartGameMode", game.Mode);
+		Assert.Equal("IntroMusic.mp3", game.Eval(() => enGameForm.Music.FileName));
+		Assert.False(File.Exists(Path.Combine(game.Folder, "PlayerSettings.xml")));
+		game.Click(960, 834);	// Quit
+		Assert.True(game.WaitForEnd());
+		Assert.True(File.Exists(Path.Combine(game.Folder, "PlayerSettings.xml")));
+		Assert.True(File.Exists(Path.Combine(game.Folder, "GameSettings.xml")));
+	}
+
+	[Fact]
+	public void EscOnTheStartMenuEndsTheProgram()
+	{
+		GameRun game = GameRun.Launch();
+		game.Key(Keys.Escape, Esc);
+		Assert.True(game.WaitForEnd());
+	}
+
+	[Fact]
+	public void InstructionsTurnPagesAndGoBack()
+	{
+		GameRun game = GameRun.Launch();
+		game.Click(960, 322);	// Instructions
+		game.WaitFor("InstructionsGameMode");
+		game.Click(186, 969);	// >>
+		Assert.Equal(2, game.Eval(() => GameRun.Get(GameRun.Get(enGameForm.CurrentGameMode, "HUD"), "page")));
+		game.Click(86, 969);	// <<
+		Assert.Equal(0, game.Eval(() => GameRun.Get(GameRun.Get(enGameForm.CurrentGameMode, "HUD"), "page")));
+		game.Key(Keys.Escape, Esc);
+		game.WaitFor("StartGameMode");
+		game.Click(960, 322);
+		game.WaitFor("InstructionsGameMode");
+		game.Click(286, 969);	// Cancel
+		game.WaitFor("StartGameMode");
+	}
+
+	[Fact]
+	public void OptionsChangeEndsTheProgramAndTheNextStartUsesIt()
+	{
+		GameRun game = GameRun.Launch();
+		game.Click(960, 731);	// Options
+		game.Click(1016, 629);	// Cancel
+		Assert.Equal(0, game.Eval(() => GameRun.Get(GameRun.Get(enGameForm.CurrentGameMode, "HUD"), "mode")));
+		game.Click(960, 731);
+		game.Click(903, 629);	// OK with nothing changed
+		Assert.False(game.Ended);
+		Assert.Equal(false, game.Eval(() => GameRun.Get(GameRun.Get(enGameForm.CurrentGameMode, "HUD"), "showError")));
+		game.Click(1060, 520);	// Full Screen
+		game.Click(903, 629);	// OK: the restart notice
+		Assert.Equal(true, game.Eval(() => GameRun.Get(GameRun.Get(enGameForm.CurrentGameMode, "HUD"), "showError")));
+		game.Click(640, 527);	// its Ok
+		Assert.True(game.WaitForEnd());
+		Assert.Contains("<Windowed>false</Windowed>", File.ReadAllText(Path.Combine(game.Folder, "PlayerSettings.xml")));
+
+		GameRun next = GameRun.Launch(game.Folder);
+		Assert.Equal(false, next.Eval(() => enGameForm.Device.Settings.Windowed));
+		next.Key(Keys.Escape, Esc);
+		Assert.True(next.WaitForEnd());
+	}
+
+	[Fact]
+	public void ConsoleRunsCommandsAndReportsUnknownOnes()
+	{
+		GameRun game = GameRun.Launch();
+		game.Key(Keys.Oemtilde, '`');
+		Assert.Equal(true, game.Eval(() => enConsole.ShowCommandWindow));
+		game.Type("SHOWDEBUGWINDOW true\r");
+		Assert.Equal(true, game.Eval(() => enConsole.ShowDebugWindow));
+		game.Type("COMMANDWINDOWRECT 5 6 300 200\r");
+		Assert.Equal(new System.Drawing.RectangleF(5, 6, 300, 200), game.Eval(() => enConsole.CommandWindowRect));
+		game.Type("DEBUGWINDOWRECT 7 8\r");
+		Assert.Equal(7f, game.Eval(() => enConsole.DebugWindowRect.X));
+		game.Type("FROBNICATE\r");
+		Assert.Contains("Command \"FROBNICATE\" is not recognized", (string[])game.Eval(() => GameRun.Get(GameRun.Get(GameRun.Get(typeof(enConsole), "instance"), "commandOutput"), "lines")));
+		game.Key(Keys.Oemtilde, '`');
+		Assert.Equal(false, game.Eval(() => enConsole.ShowCommandWindow));
+		game.Key(Keys.OemBackslash, '\\');
+		Assert.Equal(false, game.Eval(() => enConsole.ShowDebugWindow));
+		game.Key(Keys.Escape, Esc);
+		Assert.True(game.WaitForEnd());
+	}
+
+	[Fact]
+	public void SkirmishStartsAMatchThatTakesKeysAndClicks()
+	{
+		GameRun game = GameRun.Launch();
+		game.Click(960, 424);	// Skirmish
+		game.WaitFor("LobbyGameMode");
+		game.Click(640, 452);	// Easy
+		game.WaitFor("IxdaNo");
+		GameRun.Until(() => (bool)game.Eval(() => !IxdaNo.Instance.Paused), 30);
+		Assert.True((int)game.Eval(() => Player.InteractivePlayer.NumUnits) > 0);
+		Assert.True((int)game.Eval(() => Player.InteractivePlayer.NumOwnedInkWells) > 0);
+
+		game.Key(Keys.D2, '2');
+		Assert.Equal(InkColor.Green, game.Eval(() => Player.InteractivePlayer.CurrentInkColor));
+		game.Click(50, 562);	// the blue button
+		Assert.Equal(InkColor.Blue, game.Eval(() => Player.InteractivePlayer.CurrentInkColor));
+		game.Key(Keys.Space, ' ');
+		Assert.Equal(true, game.Eval(() => ((Microsoft.Samples.DirectX.UtilityToolkit.ColorCheckbox)GameRun.Get(GameRun.Get(IxdaNo.Instance, "HUD"), "controlButton")).IsChecked));
+		game.Key(Keys.F2);
+		Assert.Equal(2, game.Eval(() => IxdaNo.Instance.Camera.GetActiveSide()));
+		game.Click(1240, 707);	// the side 6 button
+		Assert.Equal(6, game.Eval(() => IxdaNo.Instance.Camera.GetActiveSide()));
+		game.Key(Keys.Tab, '\t');
+		Assert.Equal(true, game.Eval(() => enGameForm.Instance.ShowStats));
+		float step = (float)game.Eval(() => IxdaNo.Instance.TimeStep);
+		game.Key(Keys.Up);
+		GameRun.Until(() => (float)game.Eval(() => IxdaNo.Instance.TimeStep) > step, 10);
+		Assert.True((float)game.Eval(() => IxdaNo.Instance.TimeStep) > step);
+
+		game.Key(Keys.Escape, Esc);
+		game.WaitFor("StartGameMode");
+		game.Key(Keys.Escape, Esc);
+		Assert.True(game.WaitForEnd());
+	}
+}
