@@ -29,6 +29,27 @@ public class GameRun : MarshalByRefObject
 		return to;
 	}
 
+	/// <summary>A program folder whose PlayerSettings.xml names the player and the port.</summary>
+	public static string NewFolder(string player, int port)
+	{
+		string folder = NewFolder();
+		PlayerSettings settings = new PlayerSettings();
+		settings.PlayerName = player;
+		settings.Port = port;
+		using (FileStream file = File.Create(Path.Combine(folder, "PlayerSettings.xml")))
+			new System.Xml.Serialization.XmlSerializer(typeof(PlayerSettings)).Serialize(file, settings);
+		return folder;
+	}
+
+	/// <summary>The text of the notice the current mode's HUD shows, or null.</summary>
+	public static string Notice()
+	{
+		object hud = Get(enGameForm.CurrentGameMode, "HUD");
+		if (!(bool)Get(hud, "showError"))
+			return null;
+		return ((Microsoft.Samples.DirectX.UtilityToolkit.StaticText)Get(hud, "errorStatic")).GetTextCopy();
+	}
+
 	public static GameRun Launch()
 	{
 		return Launch(NewFolder());

@@ -130,3 +130,64 @@ public class JobTests
 		Assert.True(game.WaitForEnd());
 	}
 }
+
+// Network play between copies of the program, each in its own folder and AppDomain, on loopback.
+[Collection("Game")]
+public class NetworkJobTests
+{
+	const int Port = 45791;
+
+	static int LobbyPlayers() { return ((Microsoft.Samples.DirectX.UtilityToolkit.ListBox)GameRun.Get(GameRun.Get(enGameForm.CurrentGameMode, "HUD"), "players")).NumberItems; }
+	static int HostsFound() { return ((Microsoft.Samples.DirectX.UtilityToolkit.ListBox)GameRun.Get(GameRun.Get(enGameForm.CurrentGameMode, "HUD"), "findOutput")).NumberItems; }
+	static bool Playing() { return enGameForm.CurrentGameMode is IxdaNo && !IxdaNo.Instance.Paused; }
+
+	static GameRun Join(string name)
+	{
+		GameRun client = GameRun.Launch(GameRun.NewFolder(name, Port));
+		client.Click(960, 527);	// Find Game
+		client.Click(960, 601);	// the address box
+		client.Type("127.0.0.1:" + Port + "\r");
+		GameRun.Until(() => (int)client.Eval(() => HostsFound()) > 0, 10);
+		Assert.Equal(1, client.Eval(() => HostsFound()));
+		client.Click(903, 680);	// Join
+		return client;
+	}
+
+	[Fact]
+	public void HostFindJoinAndPlayALockStepMatch()
+	{
+		GameRun host = GameRun.Launch(GameRun.NewFolder("Hosting", Port));
+		host.Click(960, 629);	// Host Game
+		host.Click(873, 322);	// Start
+		host.WaitFor("LobbyGameMode");
+		GameRun one = Join("One"), two = Join("Two");
+		one.WaitFor("LobbyGameMode");
+		two.WaitFor("LobbyGameMode");
+		GameRun.Until(() => (int)host.Eval(() => LobbyPlayers()) == 3 && (int)one.Eval(() => LobbyPlayers()) == 3, 10);
+		Assert.Equal(3, host.Eval(() => LobbyPlayers()));
+		Assert.Equal(3, one.Eval(() => LobbyPlayers()));
+
+		host.Click(726, 307);	// Start
+		foreach (GameRun game in new GameRun[] { host, one, two })
+			GameRun.Until(() => (bool)game.Eval(() => Playing()), 30);
+		Assert.True((bool)two.Eval(() => Playing()));
+
+		// a time step change made on one copy takes effect on all, in the same frame
+		one.Key(Keys.Up);
+		GameRun.Until(() => (float)host.Eval(() => IxdaNo.Instance.TimeStep) > 0.05f, 10);
+		Assert.Equal(2f / 30f, (float)two.Eval(() => IxdaNo.Instance.TimeStep), 4);
+
+		// a late copy is refused and goes back to its start menu
+		GameRun late = Join("Late");
+		late.WaitFor("StartGameMode");
+		Assert.Equal(3, host.Eval(() => ((System.Collections.ArrayList)GameRun.Get(IxdaNo.Instance.Network, "players")).Count));
+
+		two.Key(Keys.Escape, (char)27);
+		GameRun.Until(() => host.Eval(() => GameRun.Notice()) != null, 10);
+		Assert.Equal("Two has left the game.", host.Eval(() => GameRun.Notice()));
+
+		host.Key(Keys.Escape, (char)27);
+		GameRun.Until(() => one.Eval(() => GameRun.Notice()) != null, 20);
+		Assert.StartsWith("The session has been terminated", (string)one.Eval(() => GameRun.Notice()));
+	}
+}

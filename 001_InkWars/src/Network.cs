@@ -111,7 +111,7 @@ namespace InkWars
                     for (int i = 0; i < timeStepAdjustments.Count; i++)
                     {
                         TimeStepUpdateMessage msg = (TimeStepUpdateMessage) timeStepAdjustments[i];
-                        if (msg.FrameToChange == gameMode.FrameNumber)
+                        if (msg.FrameToChange <= gameMode.FrameNumber)
                         {
                             gameMode.TimeStep = msg.NewTimeStep;
                             gameMode.CommandFrameDelay = (uint) msg.NewFrameDelay;
