@@ -59,10 +59,21 @@ public class GameRun : MarshalByRefObject
 	{
 		AppDomainSetup setup = new AppDomainSetup();
 		setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
-		AppDomain domain = AppDomain.CreateDomain("copy" + Guid.NewGuid().ToString("N"), null, setup);
-		GameRun run = (GameRun)domain.CreateInstanceAndUnwrap(typeof(GameRun).Assembly.FullName, typeof(GameRun).FullName);
-		run.Start(folder);
-		return run;
+		for (int attempt = 1; ; attempt++)
+		{
+			AppDomain domain = AppDomain.CreateDomain("copy" + Guid.NewGuid().ToString("N"), null, setup);
+			GameRun run = (GameRun)domain.CreateInstanceAndUnwrap(typeof(GameRun).Assembly.FullName, typeof(GameRun).FullName);
+			try
+			{
+				return run.Start(folder);
+			}
+			catch (Exception e)
+			{
+				// Now and then Mono's X11 layer fails to open the display in a new domain: try again.
+				if (attempt == 3 || !e.Message.Contains("Could not open display"))
+					throw;
+			}
+		}
 	}
 
 	public GameRun Start(string folder)
@@ -118,9 +129,18 @@ public class GameRun : MarshalByRefObject
 	/// <summary>Runs an action on the program's thread, between two of its frames.</summary>
 	public void OnGameThread(Action action)
 	{
-		if (Ended)
-			return;
-		IAsyncResult call = MainForm.Instance.BeginInvoke(action);
+		IAsyncResult call;
+		try
+		{
+			call = MainForm.Instance.BeginInvoke(action);
+		}
+		catch (InvalidOperationException)
+		{
+			// the program has closed its window: it is ending
+			if (Ended || MainForm.Instance.IsDisposed || !MainForm.Instance.IsHandleCreated)
+				return;
+			throw;
+		}
 		Until(() => call.IsCompleted || Ended, 30);
 		if (call.IsCompleted)
 			MainForm.Instance.EndInvoke(call);

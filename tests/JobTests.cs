@@ -139,6 +139,13 @@ public class NetworkJobTests
 
 	static int LobbyPlayers() { return ((Microsoft.Samples.DirectX.UtilityToolkit.ListBox)GameRun.Get(GameRun.Get(enGameForm.CurrentGameMode, "HUD"), "players")).NumberItems; }
 	static int HostsFound() { return ((Microsoft.Samples.DirectX.UtilityToolkit.ListBox)GameRun.Get(GameRun.Get(enGameForm.CurrentGameMode, "HUD"), "findOutput")).NumberItems; }
+	static int Commands(int networkID)
+	{
+		for (int i = 0; i < Player.NumPlayers; i++)
+			if (Player.Players[i].NetworkID == networkID)
+				return Player.Players[i].ActiveCommands.Count;
+		return -1;
+	}
 	static bool Playing() { return enGameForm.CurrentGameMode is IxdaNo && !IxdaNo.Instance.Paused; }
 
 	static GameRun Join(string name)
@@ -171,6 +178,13 @@ public class NetworkJobTests
 		foreach (GameRun game in new GameRun[] { host, one, two })
 			GameRun.Until(() => (bool)game.Eval(() => Playing()), 30);
 		Assert.True((bool)two.Eval(() => Playing()));
+
+		// a stroke on one copy becomes that player's command on every copy
+		one.Drag(MouseButtons.Left, 640, 512, 760, 512);
+		GameRun.Until(() => (int)host.Eval(() => Commands(-1)) == 1 && (int)two.Eval(() => Commands(-1)) == 1, 10);
+		Assert.Equal(1, one.Eval(() => Commands(-1)));
+		Assert.Equal(1, host.Eval(() => Commands(-1)));
+		Assert.Equal(1, two.Eval(() => Commands(-1)));
 
 		// a time step change made on one copy takes effect on all, in the same frame
 		one.Key(Keys.Up);
