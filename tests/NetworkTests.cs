@@ -5,7 +5,8 @@ using X3D;
 using XNetwork;
 using Xunit;
 
-// Peers on the loopback address, each test on a port of its own, through a minimal enNetwork.
+// Peers on the loopback address, each test on a port of its own, through a minimal enNetwork (the game's
+// Network is tested through the program, in NetworkJobTests).
 public class NetworkTests
 {
 	class TextMessage : enMessage
@@ -19,7 +20,6 @@ public class NetworkTests
 
 	class TestNetwork : enNetwork
 	{
-		public bool IsPlaying;
 		public ArrayList Received = new ArrayList(), Dropped = new ArrayList();
 		public string Terminated;
 		public TestNetwork() : base("InkWars") { SessionTerminated += (s, reason) => Terminated = reason; }
@@ -33,15 +33,6 @@ public class NetworkTests
 		}
 		protected override void OnPlayerConnected(enPlayer player) { }
 		protected override void OnPlayerDropped(enPlayer player, string reason) { Dropped.Add(player.NetworkID); }
-		protected override void OnJoinRequestReceived(JoinRequestArgs args)
-		{
-			base.OnJoinRequestReceived(args);
-			if (args.AcceptIt && IsPlaying)
-			{
-				args.AcceptIt = false;
-				args.RejectionReason = "Game already in progress.";
-			}
-		}
 	}
 
 	static void Pump(Func<bool> done, params enNetwork[] peers)
@@ -63,10 +54,10 @@ public class NetworkTests
 		}
 	}
 
-	static TestNetwork Host(int port)
+	static TestNetwork Host(int port, int maxPlayers = 6)
 	{
 		TestNetwork host = new TestNetwork();
-		host.CreateSession(new enGameInfo("Test", null, 6), port);
+		host.CreateSession(new enGameInfo("Test", null, maxPlayers), port);
 		return host;
 	}
 
@@ -124,13 +115,12 @@ public class NetworkTests
 	}
 
 	[Fact]
-	public void JoinDuringMatchIsRefused()
+	public void JoinToAFullSessionIsRefused()
 	{
-		TestNetwork host = Host(45713), client = new TestNetwork();
-		host.IsPlaying = true;
+		TestNetwork host = Host(45713, 1), client = new TestNetwork();
 		client.ConnectToSession(new enHost(new enAddress("127.0.0.1", 45713), new enGameInfo()));
 		Pump(() => client.Terminated != null, host, client);
-		Assert.Equal("Game already in progress.", client.Terminated);
+		Assert.Equal("The game is full.", client.Terminated);
 		Assert.Equal(0, client.OurID);
 		Assert.Equal(1, host.NumPlayers);
 		host.Dispose();
