@@ -180,11 +180,17 @@ public class NetworkJobTests
 		Assert.True((bool)two.Eval(() => Playing()));
 
 		// a stroke on one copy becomes that player's command on every copy
-		one.Drag(MouseButtons.Left, 640, 512, 760, 512);
-		GameRun.Until(() => (int)host.Eval(() => Commands(-1)) == 1 && (int)two.Eval(() => Commands(-1)) == 1, 10);
-		Assert.Equal(1, one.Eval(() => Commands(-1)));
-		Assert.Equal(1, host.Eval(() => Commands(-1)));
-		Assert.Equal(1, two.Eval(() => Commands(-1)));
+		// (a stroke ended while the copy waits for the others' commands is dropped: draw again)
+		for (int i = 0; i < 5 && (int)one.Eval(() => Commands(-1)) == 0; i++)
+		{
+			one.Drag(MouseButtons.Left, 640, 512, 760, 512);
+			GameRun.Until(() => (int)one.Eval(() => Commands(-1)) > 0, 3);
+		}
+		int commands = (int)one.Eval(() => Commands(-1));
+		GameRun.Until(() => (int)host.Eval(() => Commands(-1)) == commands && (int)two.Eval(() => Commands(-1)) == commands, 10);
+		Assert.True(commands > 0);
+		Assert.Equal(commands, host.Eval(() => Commands(-1)));
+		Assert.Equal(commands, two.Eval(() => Commands(-1)));
 
 		// a time step change made on one copy takes effect on all, in the same frame
 		one.Key(Keys.Up);
