@@ -185,10 +185,9 @@ namespace InkWars
 			}
 			for (int i = 0; i < playerStatsCount; i++)
 			{
-				// Each record is read to move the buffer past it; the records are not added to
-				// playerStats.
 				PlayerStats stats = new PlayerStats();
 				bytesUsed += stats.ReadFromBuffer(ref buffer);
+				playerStats.Add(stats);
 			}
 			return bytesUsed;
 		}

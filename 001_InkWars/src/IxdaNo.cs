@@ -370,6 +370,36 @@ namespace InkWars
 		}
 		#endregion			//  OnMouseUp
 
+		#region OnMouseMove
+		//=====================================================================
+		protected override void OnMouseMove(MouseEventArgs args)
+		{
+			base.OnMouseMove(args);
+
+			// The cursor position drives edge scrolling and the command circle under the cursor
+			currentMouse = new Point(args.X, args.Y);
+			CommandCreator.Instance.CursorPos = currentMouse;
+
+			if (HUD.OnMouseMove(args)) return;
+
+			// A right drag orbits the camera by the distance moved since the last move
+			if (rdragging)
+			{
+				if (!firstMouseMove)
+				{
+					orbitCam.MoveLR(args.X - lastMovePoint.X);
+					orbitCam.MoveUD(args.Y - lastMovePoint.Y);
+				}
+				firstMouseMove = false;
+				lastMovePoint = currentMouse;
+			}
+
+			// A left drag draws the stroke
+			if (ldragging)
+				CommandCreator.Instance.AddPoint(args.X, args.Y);
+		}
+		#endregion			//  OnMouseMove
+
 		#region OnMouseWheel
 		//=====================================================================
 		protected override void OnMouseWheel(MouseEventArgs args)
