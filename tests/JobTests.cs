@@ -148,12 +148,12 @@ public class NetworkJobTests
 	}
 	static bool Playing() { return enGameForm.CurrentGameMode is IxdaNo && !IxdaNo.Instance.Paused; }
 
-	static GameRun Join(string name)
+	static GameRun Join(string name, int port = Port)
 	{
-		GameRun client = GameRun.Launch(GameRun.NewFolder(name, Port));
+		GameRun client = GameRun.Launch(GameRun.NewFolder(name, port));
 		client.Click(960, 527);	// Find Game
 		client.Click(960, 601);	// the address box
-		client.Type("127.0.0.1:" + Port + "\r");
+		client.Type("127.0.0.1:" + port + "\r");
 		GameRun.Until(() => (int)client.Eval(() => HostsFound()) > 0, 10);
 		Assert.Equal(1, client.Eval(() => HostsFound()));
 		client.Click(903, 680);	// Join
@@ -209,5 +209,55 @@ public class NetworkJobTests
 		host.Key(Keys.Escape, (char)27);
 		GameRun.Until(() => one.Eval(() => GameRun.Notice()) != null, 20);
 		Assert.StartsWith("The session has been terminated", (string)one.Eval(() => GameRun.Notice()));
+	}
+
+	/// <summary>A shortcut to the end of a match: every well is handed to the host's player, on this copy.</summary>
+	static bool HandTheWellsToTheHost()
+	{
+		Player host = (Player)IxdaNo.Instance.Network.FindPlayerByNetworkID(IxdaNo.Instance.Network.HostNetworkID);
+		foreach (CubeFace face in InkWars.World.Instance.Faces)
+			foreach (InkWell well in face.GetInkWells())
+			{
+				if (well.Owner != null)
+					well.Owner.RemoveInkWell(well);
+				host.AddInkWell(well);
+			}
+		return true;
+	}
+
+	static string StatsShown()
+	{
+		GameStats stats = (GameStats)GameRun.Get(enGameForm.CurrentGameMode, "gameStats");
+		return stats == null ? null : stats.Winner + " " + ((PlayerStats[])GameRun.Get(enGameForm.CurrentGameMode, "playerStats")).Length;
+	}
+
+	[Fact]
+	public void TheHostsStatisticsReachEveryCopy()
+	{
+		GameRun host = GameRun.Launch(GameRun.NewFolder("Hosting", Port + 1));
+		host.Click(960, 629);	// Host Game
+		host.Click(873, 322);	// Start
+		host.WaitFor("LobbyGameMode");
+		GameRun one = Join("One", Port + 1);
+		one.WaitFor("LobbyGameMode");
+		GameRun.Until(() => (int)host.Eval(() => LobbyPlayers()) == 2, 10);
+		host.Click(726, 307);	// Start
+		foreach (GameRun game in new GameRun[] { host, one })
+		{
+			GameRun.Until(() => (bool)game.Eval(() => Playing()), 30);
+			game.Eval(() => HandTheWellsToTheHost());
+			GameRun.Until(() => game.Eval(() => GameRun.Notice()) != null, 10);
+		}
+		Assert.Equal("You have won he game!", host.Eval(() => GameRun.Notice()));
+		Assert.Equal("Hosting has won the game!", one.Eval(() => GameRun.Notice()));
+		one.Click(640, 527);	// Ok: the client waits for the host's statistics
+		one.WaitFor("");
+		host.Click(640, 527);
+		host.WaitFor("EndGameMode");
+		one.WaitFor("EndGameMode");
+		Assert.Equal("Hosting 2", one.Eval(() => StatsShown()));
+		Assert.Equal("Hosting 2", host.Eval(() => StatsShown()));
+		one.Click(1180, 979);	// Done
+		one.WaitFor("StartGameMode");
 	}
 }

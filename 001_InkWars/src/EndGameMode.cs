@@ -69,7 +69,8 @@ namespace InkWars
 		public override bool StepLoad()
 		{
 			// Returns true while stats are still missing, so loading keeps stepping until they
-			// arrive. Music starts only once they are present.
+			// arrive, pumping the network meanwhile. Music starts only once they are present.
+			network.Update();
 			bool waiting = (gameStats == null);
 
 			if (!waiting)
