@@ -73,20 +73,24 @@ public class JobTests
 		Assert.True(next.WaitForEnd());
 	}
 
+	static object ConsoleLines() { return GameRun.Get(GameRun.Get(GameRun.Get(typeof(enConsole), "instance"), "commandOutput"), "lines"); }
+
 	[Fact]
 	public void ConsoleRunsCommandsAndReportsUnknownOnes()
 	{
 		GameRun game = GameRun.Launch();
 		game.Key(Keys.Oemtilde, '`');
 		Assert.Equal(true, game.Eval(() => enConsole.ShowCommandWindow));
-		game.Type("SHOWDEBUGWINDOW true\r");
+		game.Type("ShowDebugWindow true\r");
 		Assert.Equal(true, game.Eval(() => enConsole.ShowDebugWindow));
+		game.Type("SHOWDEBUGWINDOW maybe\r");
+		Assert.Contains("Error processing command: SHOWDEBUGWINDOW maybe", (string[])game.Eval(() => ConsoleLines()));
 		game.Type("COMMANDWINDOWRECT 5 6 300 200\r");
 		Assert.Equal(new System.Drawing.RectangleF(5, 6, 300, 200), game.Eval(() => enConsole.CommandWindowRect));
 		game.Type("DEBUGWINDOWRECT 7 8\r");
 		Assert.Equal(7f, game.Eval(() => enConsole.DebugWindowRect.X));
 		game.Type("FROBNICATE\r");
-		Assert.Contains("Command \"FROBNICATE\" is not recognized", (string[])game.Eval(() => GameRun.Get(GameRun.Get(GameRun.Get(typeof(enConsole), "instance"), "commandOutput"), "lines")));
+		Assert.Contains("Command \"FROBNICATE\" is not recognized", (string[])game.Eval(() => ConsoleLines()));
 		game.Key(Keys.Oemtilde, '`');
 		Assert.Equal(false, game.Eval(() => enConsole.ShowCommandWindow));
 		game.Key(Keys.OemBackslash, '\\');
