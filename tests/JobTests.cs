@@ -160,9 +160,12 @@ public class NetworkJobTests
 		client.Type("127.0.0.1:" + port + "\r");
 		GameRun.Until(() => (int)client.Eval(() => HostsFound()) > 0, 10);
 		Assert.Equal(1, client.Eval(() => HostsFound()));
+		client.Eval(() => { StartGameMode.Instance.Network.SessionTerminated += (sender, reason) => Refusal = reason; return null; });
 		client.Click(903, 680);	// Join
 		return client;
 	}
+
+	static string Refusal;
 
 	[Fact]
 	public void HostFindJoinAndPlayALockStepMatch()
@@ -204,6 +207,7 @@ public class NetworkJobTests
 		// a late copy is refused and goes back to its start menu
 		GameRun late = Join("Late");
 		late.WaitFor("StartGameMode");
+		Assert.Equal("Game already in progress.", late.Eval(() => Refusal));
 		Assert.Equal(3, host.Eval(() => ((System.Collections.ArrayList)GameRun.Get(IxdaNo.Instance.Network, "players")).Count));
 
 		two.Key(Keys.Escape, (char)27);
