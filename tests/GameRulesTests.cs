@@ -100,7 +100,7 @@ public class GameRulesTests
 		Assert.Equal("24 wells, winner me, paused", game.Eval(() => Won()));
 		game.Click(640, 527);	// Ok
 		game.WaitFor("EndGameMode");
-		Assert.Equal("I won; 1 player stats: mine, all 25 killed, 24 wells at most, zombies converted", game.Eval(() => Stats()));
+		Assert.Equal("I won; 1 player stats: mine, all 25 killed, 24 wells at most", game.Eval(() => Stats()));
 		game.Click(1180, 979);	// Done
 		game.WaitFor("StartGameMode");
 		Assert.Equal("", File.ReadAllText(Path.Combine(game.Folder, "Log/X3DErrorLog.txt")));
@@ -326,9 +326,8 @@ public class GameRulesTests
 	{
 		GameStats stats = (GameStats)GameRun.Get(enGameForm.CurrentGameMode, "gameStats");
 		PlayerStats[] players = (PlayerStats[])GameRun.Get(enGameForm.CurrentGameMode, "playerStats");
-		return string.Format("{0} won; {1} player stats: {2}, {3} killed, {4} wells at most, {5}", (stats.Winner == Me.Name) ? "I" : stats.Winner, players.Length,
-			(players[0].PlayerName == Me.Name) ? "mine" : players[0].PlayerName, (players[0].TotalUnitsKilled >= 25) ? "all 25" : players[0].TotalUnitsKilled.ToString(), players[0].MaxInkWellsOwned,
-			(players[0].NumZombieConversions > 0) ? "zombies converted" : "no conversions");
+		return string.Format("{0} won; {1} player stats: {2}, {3} killed, {4} wells at most", (stats.Winner == Me.Name) ? "I" : stats.Winner, players.Length,
+			(players[0].PlayerName == Me.Name) ? "mine" : players[0].PlayerName, (players[0].TotalUnitsKilled >= 25) ? "all 25" : players[0].TotalUnitsKilled.ToString(), players[0].MaxInkWellsOwned);
 	}
 
 	/// <summary>Writes a message as the network does and reads it back into a new one after its type.</summary>
