@@ -268,4 +268,24 @@ public class NetworkJobTests
 		one.Click(1180, 979);	// Done
 		one.WaitFor("StartGameMode");
 	}
+
+	[Fact]
+	public void AloneFindListsNothingAndTheHostLobbyCancels()
+	{
+		GameRun game = GameRun.Launch(GameRun.NewFolder("Alone", Port + 2));
+		game.Click(960, 527);	// Find Game
+		game.Click(960, 601);
+		game.Type("127.0.0.1:" + (Port + 2) + "\r");
+		System.Threading.Thread.Sleep(2000);
+		Assert.Equal(0, game.Eval(() => HostsFound()));
+		game.Click(1016, 680);	// Cancel
+		Assert.Equal(0, game.Eval(() => GameRun.Get(GameRun.Get(enGameForm.CurrentGameMode, "HUD"), "mode")));
+		game.Click(960, 629);	// Host Game
+		game.Click(873, 322);	// Start
+		game.WaitFor("LobbyGameMode");
+		game.Click(726, 476);	// the lobby's Cancel
+		game.WaitFor("StartGameMode");
+		game.Key(Keys.Escape, (char)27);
+		Assert.True(game.WaitForEnd());
+	}
 }
