@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Microsoft.DirectX;
 using X3D;
 
 namespace InkWars
@@ -17,9 +16,7 @@ namespace InkWars
 
 		protected override void OnStateEntered(enStateMachineState state)
 		{
-			InkWell inkWell = ((InkWellStateMachineState)state).InkWell;
-			if(inkWell.PushSound != null)
-				inkWell.PushSound.Play(Vector3.TransformCoordinate(inkWell.Position, inkWell.CubeFace.FaceToWorldTransform));
+
 		}
 
 		protected override bool OnMessageReceived(enStateMachineState state, enAIMessage msg)

@@ -18,7 +18,7 @@ namespace Microsoft.DirectX.Direct3D
 	public enum DeclarationUsage : byte { Position, Normal = 3, TextureCoordinate = 5 }
 	public enum DepthFormat { Unknown, D16, D15S1, D24X4S4, D24S8, D24X8, D32 }
 	public enum DeviceType { Hardware = 1 }
-	[Flags] public enum DrawTextFormat { Left = 0, Top = 0, Center = 1, Right = 2, VerticalCenter = 4, Bottom = 8, WordBreak = 0x10, SingleLine = 0x20, NoClip = 0x100 }
+	[Flags] public enum DrawTextFormat { VerticalCenter = 4 }
 	public enum FontQuality { Default }
 	public enum FontWeight { Normal = 400 }
 	public enum Format { Unknown, R8G8B8, A8R8G8B8, X8R8G8B8, R5G6B5, X1R5G5B5, A1R5G5B5, A4R4G4B4, R3G3B2, A8R3G3B2, X4R4G4B4, A2B10G10R10, A2R10G10B10 }
@@ -38,9 +38,8 @@ namespace Microsoft.DirectX.Direct3D
 	[Flags] public enum Usage { None = 0, WriteOnly = 8, Dynamic = 0x200 }
 	[Flags] public enum VertexFormats { Position = 2, Transformed = 4, Normal = 0x10, Diffuse = 0x40, Texture1 = 0x100 }
 
-	public class GraphicsException : Exception { }
-	public class DeviceLostException : GraphicsException { }
-	public class DeviceNotResetException : GraphicsException { }
+	public class DeviceLostException : Exception { }
+	public class DeviceNotResetException : Exception { }
 
 	public struct Caps { }
 
@@ -97,12 +96,10 @@ namespace Microsoft.DirectX.Direct3D
 	/// </summary>
 	public class AdapterInformation
 	{
-		public readonly int Adapter;
 		public readonly DisplayMode CurrentDisplayMode;
 		public readonly System.Collections.Generic.List<DisplayMode> SupportedDisplayModes = new System.Collections.Generic.List<DisplayMode>();
-		internal AdapterInformation(int adapter, Screen screen)
+		internal AdapterInformation(Screen screen)
 		{
-			Adapter = adapter;
 			CurrentDisplayMode = Mode(screen.Bounds.Width, screen.Bounds.Height, 60, screen.BitsPerPixel == 16 ? Format.R5G6B5 : Format.X8R8G8B8);
 			int[] widths = { 640, 800, 1024, 1152, 1280, 1280, 1600 }, heights = { 480, 600, 768, 864, 960, 1024, 1200 };
 			for (int i = 0; i <= widths.Length; i++)
@@ -125,8 +122,8 @@ namespace Microsoft.DirectX.Direct3D
 	{
 		internal AdapterListCollection() : base(new System.Collections.Generic.List<AdapterInformation>())
 		{
-			for (int i = 0; i < Screen.AllScreens.Length; i++)
-				Items.Add(new AdapterInformation(i, Screen.AllScreens[i]));
+			foreach (Screen screen in Screen.AllScreens)
+				Items.Add(new AdapterInformation(screen));
 		}
 	}
 
@@ -211,16 +208,8 @@ namespace Microsoft.DirectX.Direct3D
 
 	public struct VertexElement
 	{
-		public short Stream, Offset;
-		public DeclarationType DeclarationType;
-		public DeclarationMethod DeclarationMethod;
-		public DeclarationUsage DeclarationUsage;
-		public byte UsageIndex;
-		public VertexElement(short stream, short offset, DeclarationType declType, DeclarationMethod declMethod, DeclarationUsage declUsage, byte usageIndex)
-		{
-			Stream = stream; Offset = offset; DeclarationType = declType; DeclarationMethod = declMethod; DeclarationUsage = declUsage; UsageIndex = usageIndex;
-		}
-		public static VertexElement VertexDeclarationEnd { get { return new VertexElement(0xff, 0, 0, 0, 0, 0); } }
+		public VertexElement(short stream, short offset, DeclarationType declType, DeclarationMethod declMethod, DeclarationUsage declUsage, byte usageIndex) { }
+		public static VertexElement VertexDeclarationEnd { get { return new VertexElement(); } }
 	}
 
 	public class VertexDeclaration : IDisposable

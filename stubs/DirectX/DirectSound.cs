@@ -22,7 +22,7 @@ namespace Microsoft.DirectX.DirectSound
 		public bool ControlVolume { get; set; }
 	}
 
-	public struct BufferStatus { public bool Playing, Looping; }
+	public struct BufferStatus { public bool Playing; }
 
 	public class SecondaryBuffer : IDisposable
 	{
@@ -32,11 +32,7 @@ namespace Microsoft.DirectX.DirectSound
 		public SecondaryBuffer Clone(Device parent) { return new SecondaryBuffer(); }
 		public BufferStatus Status { get { return status; } }
 		public int Volume { get; set; }
-		public void Play(int priority, BufferPlayFlags flags)
-		{
-			status.Playing = true;
-			status.Looping = (flags & BufferPlayFlags.Looping) != 0;
-		}
+		public void Play(int priority, BufferPlayFlags flags) { status.Playing = true; }
 		public void Stop() { status = new BufferStatus(); }
 		public void Dispose() { }
 	}

@@ -11,7 +11,7 @@ namespace Microsoft.DirectX
 		public Vector2(float x, float y) { X = x; Y = y; }
 	}
 
-	/// <summary>Exactly three floats (12 bytes): raw-copied into network messages.</summary>
+	/// <summary>Exactly three floats (12 bytes): network messages count it with sizeof.</summary>
 	[StructLayout(LayoutKind.Sequential)]
 	public struct Vector3
 	{

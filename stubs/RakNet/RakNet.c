@@ -266,14 +266,15 @@ int NativeInvoke(void *peer, unsigned method, void *args)
 	Peer *p = peer;
 	void **a = args;
 	struct sockaddr_in addr;
+	Conn *c;
 	int r = 1;
 	if (method == STARTUP) return startup(p, (int)(intptr_t)a[0], (int)(intptr_t)a[1]);
 	if (!p->running) return 0;
 	pthread_mutex_lock(&p->lock);
 	switch (method) {
 	case CONNECT: /* host name, port; the outcome arrives later as a notice */
-		if (resolve(a[0], (int)(intptr_t)a[1], &addr) && openConn(p, &addr, 1))
-			putByte(p, find(p, &addr), W_CONNECT);
+		if (resolve(a[0], (int)(intptr_t)a[1], &addr) && (c = openConn(p, &addr, 1)))
+			putByte(p, c, W_CONNECT);
 		else {
 			notify(p, ID_CONNECTION_ATTEMPT_FAILED, "", NULL, 0);
 			r = 0;
@@ -293,7 +294,7 @@ int NativeInvoke(void *peer, unsigned method, void *args)
 		break;
 	case SEND: /* data, length, address, broadcast: to that address, or to all but it */
 		for (int i = 0; i < p->maxConn; i++) {
-			Conn *c = &p->conns[i];
+			c = &p->conns[i];
 			int match = a[2] && !strcmp(c->name, a[2]);
 			if (c->state == 2 && (a[3] ? !match : match))
 				sendData(p, c, a[0], (unsigned)(uintptr_t)a[1]);

@@ -27,7 +27,6 @@ namespace Microsoft.Samples.DirectX.UtilityToolkit
 
 		private int id;
 		private bool isVisible = true;
-		private bool isEnabled = true;
 		private float anchorX, anchorY;
 
 		protected Control()
@@ -48,7 +47,8 @@ namespace Microsoft.Samples.DirectX.UtilityToolkit
 			set { isVisible = value; }
 		}
 
-		public bool IsEnabled { get { return isEnabled; } }
+		/// <summary>Nothing disables a control.</summary>
+		public bool IsEnabled { get { return true; } }
 
 		internal bool IsMouseOver { set { isMouseOver = value; } }
 
@@ -72,13 +72,8 @@ namespace Microsoft.Samples.DirectX.UtilityToolkit
 			UpdateRectangles();
 		}
 
-		/// <summary>Gives an element its texture and the source rectangle to cut from it.</summary>
-		public void SetTexture(uint elementIndex, Rectangle sourceRect, Rectangle destRect, uint textureIndex)
-		{
-			Element element = GetElement((int)elementIndex);
-			element.TextureIndex = textureIndex;
-			element.textureRect = sourceRect;
-		}
+		/// <summary>No skin texture exists, so there is nothing to cut from it.</summary>
+		public void SetTexture(uint elementIndex, Rectangle sourceRect, Rectangle destRect, uint textureIndex) { }
 
 		/// <summary>Recomputes the rectangles that follow the bounding box.</summary>
 		protected virtual void UpdateRectangles() { }
@@ -87,7 +82,7 @@ namespace Microsoft.Samples.DirectX.UtilityToolkit
 
 		internal bool Hit(Point pt)
 		{
-			return isVisible && isEnabled && controlType != ControlType.StaticText && ContainsPoint(pt);
+			return isVisible && controlType != ControlType.StaticText && ContainsPoint(pt);
 		}
 
 		internal virtual void OnMouseDown(Point pt) { }
@@ -103,7 +98,6 @@ namespace Microsoft.Samples.DirectX.UtilityToolkit
 			get
 			{
 				if (!isVisible) return ControlState.Hidden;
-				if (!isEnabled) return ControlState.Disabled;
 				if (isMouseOver) return ControlState.MouseOver;
 				if (hasFocus) return ControlState.Focus;
 				return ControlState.Normal;

@@ -190,7 +190,7 @@ namespace Microsoft.Samples.DirectX.UtilityToolkit
 			foreach (Control control in controls)
 			{
 				Button button = control as Button;
-				if (button != null && button.Hotkey != Keys.None && button.Hotkey == e.KeyCode && button.IsVisible && button.IsEnabled)
+				if (button != null && button.Hotkey != Keys.None && button.Hotkey == e.KeyCode && button.IsVisible)
 				{
 					button.OnClick();
 					return true;
@@ -319,13 +319,10 @@ namespace Microsoft.Samples.DirectX.UtilityToolkit
 	}
 
 	/// <summary>
-	/// One layer of a control's skin: its texture and source rectangle (kept, though the stand-in
-	/// has no skin texture to cut them from), font, text format and the colours it fades between.
+	/// One layer of a control's skin: its font, text format and the colours it fades between.
 	/// </summary>
 	public class Element
 	{
-		public uint TextureIndex;
-		public Rectangle textureRect;
 		public uint FontIndex;
 		public DrawTextFormat textFormat;
 		public BlendColor TextureColor;
