@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Threading;
+using System.Threading.Tasks;
 using X3D;
 using XNetwork;
 using Xunit;
@@ -24,6 +25,7 @@ public class NetworkTests
 		public string Terminated;
 		public TestNetwork() : base("InkWars") { SessionTerminated += (s, reason) => Terminated = reason; }
 		public int NumPlayers { get { return players.Count; } }
+		public void Remove(int networkID) { RemovePlayer(networkID); }
 		protected override enPlayer CreatePlayer(int networkID) { return new enPlayer(networkID); }
 		protected override enMessage CreateMessage(int type, enPlayer sender) { return new TextMessage(sender, null); }
 		protected override enGameInfo CreateGameInfo() { return new enGameInfo(); }
@@ -140,5 +142,31 @@ public class NetworkTests
 		Assert.Null(host.FindPlayerByNetworkID(-1));
 		Assert.Equal(1, host.NumPlayers);
 		host.Dispose();
+	}
+
+	[Fact]
+	public void ThePlayersAreLeftUnlockedWhateverGoesWrong()
+	{
+		// a connection handler that fails while a client is added
+		TestNetwork host = Host(45715), client = new TestNetwork();
+		host.PlayerConnected += (s, id) => { throw new InvalidOperationException("handler"); };
+		client.ConnectToSession(new enHost(new enAddress("127.0.0.1", 45715), new enGameInfo()));
+		Exception thrown = null;
+		for (int i = 0; i < 500 && thrown == null; i++)
+		{
+			client.Update();
+			try { host.Update(); }
+			catch (InvalidOperationException e) { thrown = e; }
+			Thread.Sleep(10);
+		}
+		Assert.NotNull(thrown);
+		Assert.True(Task.Run(() => host.FindPlayerByNetworkID(-1)).Wait(2000));
+
+		// a player with no connection of its own, such as the host's, is removed
+		host.Remove(host.OurID);
+		Assert.Null(host.FindPlayerByNetworkID(host.OurID));
+		Assert.True(Task.Run(() => host.FindPlayerByNetworkID(-1)).Wait(2000));
+		host.Dispose();
+		client.Dispose();
 	}
 }

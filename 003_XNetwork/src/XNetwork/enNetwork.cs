@@ -234,33 +234,36 @@ public abstract partial class enNetwork : enDisposableObject {
     /// </summary>
     protected void RemovePlayer(int networkID) {
         Monitor.Enter(players);
-
-        if (playerDropped != null) {
-            raise_PlayerDropped(this, networkID);
-        }
-
-        for(int index = 0; index < players.Count; index++) {
-            enPlayer player = players[index] as enPlayer;
-
-            if (player.NetworkID == networkID) {
-                players.RemoveAt(index);
-                break;
+        try {
+            if (playerDropped != null) {
+                raise_PlayerDropped(this, networkID);
             }
+
+            for(int index = 0; index < players.Count; index++) {
+                enPlayer player = players[index] as enPlayer;
+
+                if (player.NetworkID == networkID) {
+                    players.RemoveAt(index);
+                    break;
+                }
+            }
+
+            IntBox ib = new IntBox(networkID);
+            // A lookup by value works because IntBox equality compares the wrapped integer. If the ID
+            // has no entry, pidb is null.
+            PlayerIDBox pidb = networkIDToPlayerIDTable[ib] as PlayerIDBox;
+            networkIDToPlayerIDTable.Remove(ib);
+            if (pidb != null)
+                playerIDToNetworkIDTable.Remove(pidb);
+
+            // The host's player count goes down even when no player matched, so removing an unknown ID
+            // still lowers the count.
+            enGameInfo info = host.Info;
+            info.NumPlayers = info.NumPlayers - 1;
         }
-
-        IntBox ib = new IntBox(networkID);
-        // A lookup by value works because IntBox equality compares the wrapped integer. If the ID
-        // has no entry, pidb is null.
-        PlayerIDBox pidb = networkIDToPlayerIDTable[ib] as PlayerIDBox;
-        networkIDToPlayerIDTable.Remove(ib);
-        playerIDToNetworkIDTable.Remove(pidb);
-
-        // The host's player count goes down even when no player matched, so removing an unknown ID
-        // still lowers the count.
-        enGameInfo info = host.Info;
-        info.NumPlayers = info.NumPlayers - 1;
-
-        Monitor.Exit(players);
+        finally {
+            Monitor.Exit(players);
+        }
     }
     
     /// <summary>
@@ -273,25 +276,27 @@ public abstract partial class enNetwork : enDisposableObject {
         enPlayer newPlayer = CreatePlayer(networkID);
         
         Monitor.Enter(players);
-        
-        if (players.Contains(newPlayer) == false) {
-            players.Add(newPlayer);
-            
-            enGameInfo info = host.Info;
-            // The count is raised only when a new player is actually added, which keeps it in step
-            // with RemovePlayer.
-            info.NumPlayers = info.NumPlayers + 1;
-        
-            // The OnPlayerConnected hook runs only on the host; the public event fires on every
-            // peer.
-            if (IsHost == true)   
-                OnPlayerConnected(newPlayer);
-            
-            if (playerConnected != null)   
-                raise_PlayerConnected(this, networkID);
-        }
+        try {
+            if (players.Contains(newPlayer) == false) {
+                players.Add(newPlayer);
 
-        Monitor.Exit(players);
+                enGameInfo info = host.Info;
+                // The count is raised only when a new player is actually added, which keeps it in step
+                // with RemovePlayer.
+                info.NumPlayers = info.NumPlayers + 1;
+
+                // The OnPlayerConnected hook runs only on the host; the public event fires on every
+                // peer.
+                if (IsHost == true)   
+                    OnPlayerConnected(newPlayer);
+
+                if (playerConnected != null)   
+                    raise_PlayerConnected(this, networkID);
+            }
+        }
+        finally {
+            Monitor.Exit(players);
+        }
         
         return newPlayer;
     }
