@@ -4,7 +4,8 @@ using Microsoft.DirectX;
 using X3D;
 using Xunit;
 
-// The engine's own rules: messages in packets, the camera's clip planes, model files.
+// The engine's own rules: messages in packets, the camera's clip planes, hosts as keys, logs, model and other
+// resource files, terrain tiles.
 [Collection("Game")]
 public class EngineTests
 {
@@ -60,6 +61,24 @@ public class EngineTests
 		Assert.Equal(enCamera.Visibility.OutsideFrustum, camera.CheckVisibility(new enSphere(new Vector3(500, 0, 0), 1)));
 	}
 
+	[Fact]
+	public void EqualHostsShareAHash()
+	{
+		System.Collections.Hashtable hosts = new System.Collections.Hashtable();
+		hosts[new enHost(new enAddress("one", 4567), new enGameInfo("Test", null, 6))] = "found";
+		Assert.Equal("found", hosts[new enHost(new enAddress("two", 4567), new enGameInfo("Test", null, 2))]);
+	}
+
+	[Fact]
+	public void ALogTakesAPlainFileName()
+	{
+		string name = "X3DTest" + Guid.NewGuid().ToString("N") + ".txt";
+		using (enMessageLog log = new enMessageLog(name))
+			log.Write("written");
+		Assert.Contains("written", System.IO.File.ReadAllText(name));
+		System.IO.File.Delete(name);
+	}
+
 	static string LoadInkWell()
 	{
 		enModel model = enGameForm.ResourceManager.CreateModel(new enModelID("Models", "InkWell.mdl"));
@@ -67,11 +86,67 @@ public class EngineTests
 		return string.Format("{0:0.00} {1:0.0} {2} {3}", model.BoundingSphere.Radius, model.Height, idle.Name, idle.Frames.Length);
 	}
 
+	/// <summary>How often creating a resource whose file is missing fails, in three tries.</summary>
+	static string MissingFiles()
+	{
+		int stream = 0, texture = 0;
+		for (int i = 0; i < 3; i++)
+		{
+			try { enGameForm.ResourceManager.CreateStream(new enStreamID("System", "Missing.txt")); }
+			catch (System.IO.IOException) { stream++; }
+			try { enGameForm.ResourceManager.CreateTexture(new enTextureID("Textures", "Missing.png")); }
+			catch (System.IO.IOException) { texture++; }
+		}
+		return stream + " " + texture;
+	}
+
+	static float[][][][] Tiles(int count, int size)
+	{
+		float[][][][] tiles = new float[count][][][];
+		for (int z = 0; z < count; z++)
+		{
+			tiles[z] = new float[count][][];
+			for (int x = 0; x < count; x++)
+			{
+				tiles[z][x] = new float[size][];
+				for (int row = 0; row < size; row++)
+					tiles[z][x][row] = new float[size];
+			}
+		}
+		return tiles;
+	}
+
+	/// <summary>Draws the first tile of a terrain and tells where its first vertex stands.</summary>
+	static string DrawTerrain(int count, int size)
+	{
+		Vector3[][][][] normals = new Vector3[count][][][];
+		for (int z = 0; z < count; z++)
+		{
+			normals[z] = new Vector3[count][][];
+			for (int x = 0; x < count; x++)
+				normals[z][x] = Array.ConvertAll(new int[size], row => new Vector3[size]);
+		}
+		enTerrain terrain = new enTerrain(1, 0, 1, size, count, Tiles(count, size), normals, new enTextureID("Textures", "RedCircle.png"));
+		terrain.InitializeDeviceObject(enGameForm.Device);
+		terrain.RestoreDeviceObject(enGameForm.Device);
+		terrain.AddVisibleTile(terrain.GetTile(0, 0));
+		terrain.Render();
+		Microsoft.DirectX.Direct3D.VertexBuffer vb = (Microsoft.DirectX.Direct3D.VertexBuffer)GameRun.Get(terrain, "tileVB");
+		Vector3 first = ((Microsoft.DirectX.Direct3D.CustomVertex.PositionNormalTextured[])vb.Lock(0, 0))[0].Position;
+		terrain.Dispose();
+		return first.X + " " + first.Z;
+	}
+
 	[Fact]
-	public void AModelLoadsWithItsBoundingSphereAndMotions()
+	public void ResourcesLoadOrFailEachTimeAndTerrainTilesStandWhereTheyAre()
 	{
 		GameRun game = GameRun.Launch();
 		Assert.Equal("2.77 3.2 Idle 2", game.Eval(() => LoadInkWell()));
+		Assert.Equal("3 3", game.Eval(() => MissingFiles()));
+		// three tiles of two cells: the terrain runs from -3 to 3, as GetHeight takes it
+		Assert.Equal("-3 3", game.Eval(() => DrawTerrain(3, 3)));
+		// a tile of more triangles than a batch holds is drawn in a batch of its own
+		Assert.Equal("-32 32", game.Eval(() => DrawTerrain(1, 65)));
 		game.Key(System.Windows.Forms.Keys.Escape, (char)27);
 		Assert.True(game.WaitForEnd());
 	}

@@ -521,7 +521,7 @@ namespace X3D
 
 			// Command input
 			textHelper.SetInsertionPoint( (int) (commandWindowRect.X + COMMAND_INPUT_INSERTION.X),
-											(int) commandWindowRect.Bottom - COMMAND_INPUT_INSERTION.Y );
+											(int) (commandWindowRect.Bottom - COMMAND_INPUT_HEIGHT - COMMAND_INPUT_INSERTION.Y) );
 			textHelper.DrawTextLine( commandInput.ToString() );
 
 			sprite.End();

@@ -190,6 +190,8 @@ namespace X3D {
 				{
 					modelEffect.Release();
 				}
+
+				effectPool.Dispose();
 			}
 
 			base.Dispose (disposing);

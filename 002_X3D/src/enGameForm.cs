@@ -312,6 +312,14 @@ namespace X3D
 
                 DisposeDevice();
 
+                if (m_music != null)
+                {
+                    m_music.Stop();
+                    m_music.Dispose();
+                    m_music = null;
+                }
+                enHelpers.SafeDispose(m_soundDevice);
+
                 if (this.components != null)
                     this.components.Dispose();
 
@@ -466,7 +474,7 @@ namespace X3D
 						// Example: CurrentTime 125 gives time 2.0833, hour 2 and minutes 5, shown
 						// as "02:05".
 						int hour = (int)Math.Floor(time);
-						int minutes = (int)((time - hour) * 60f);
+						int minutes = (int)(m_currentGameMode.CurrentTime - hour * 60f);
 						string timeStr = String.Format("{0,2}:{1,2}", hour, minutes);
 						timeStr = timeStr.Replace(' ', '0'); // 3:5 -> 03:05
 						m_textHelper.DrawTextLine(String.Format("CurrentTime = {0}", timeStr));
@@ -829,7 +837,7 @@ namespace X3D
 
         private void DrawCursor(Microsoft.DirectX.Direct3D.Device device)
         {
-            if (m_cursorVB == null)
+            if (m_cursorVB == null || m_cursorTexture == null)
                 return;
 
             // Discard gives fresh memory each frame, so the GPU is never kept waiting on the last

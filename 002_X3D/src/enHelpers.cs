@@ -198,7 +198,8 @@ namespace X3D
 		}
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			// Equal hosts share session name and port, so the hash is made of those two.
+			return (Info.SessionName + ":" + Port).GetHashCode();
 		}
 		
 		

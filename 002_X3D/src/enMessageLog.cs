@@ -70,7 +70,7 @@ namespace X3D
 		public enMessageLog(string filename)
 		{
 			m_filename = filename;
-			Directory.CreateDirectory(Path.GetDirectoryName(filename));
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filename)));
 			m_writer = new StreamWriter(filename, false, System.Text.Encoding.ASCII);
 		}
 		

@@ -44,7 +44,11 @@ namespace X3D
 
 				// Update returning true means the system is finished; it is removed and disposed.
 				if(ps.DoUpdate())
+				{
+					// The list closes up behind the removed system, so the same index is read again.
 					RemoveParticleSystem(ps);
+					--i;
+				}
 			}
 		}
 

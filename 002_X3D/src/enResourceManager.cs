@@ -101,11 +101,11 @@ namespace X3D {
 			enResource	add = (enResource)table[resID];
 			if (add == null) {
 				add = (enResource)Activator.CreateInstance(type, new object[] {resID});
-				// Added to the table before loading, so if Load throws, the unloaded entry stays
+				// Added to the table after loading, so if Load throws, no unloaded entry stays
 				// in the cache.
+				LoadResource(add);
 				table.Add(resID, add);
 				add.Released += resourceReleasedHandler;
-				LoadResource(add);
 			}
 			// Each Create call has to be matched by one Release; releasing unloads the entry and
 			// drops it from the table.
@@ -117,9 +117,9 @@ namespace X3D {
 			enResource	add = (enResource)table[resID];
 			if (add == null) {
 				add = (enResource)Activator.CreateInstance(type, new object[] {resID});
+				LoadDeviceResource(add);
 				table.Add(resID, add);
 				add.Released += resourceReleasedHandler;
-				LoadDeviceResource(add);
 			}
 			add.AddRef();
 			return add;

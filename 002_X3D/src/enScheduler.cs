@@ -165,8 +165,9 @@ namespace X3D
                 }
 
                 SendAIMessage(msg.Message, msg.Recipient);
-                // Only the recipient's queued reference is dropped here; the sender's stays.
+                // The references both gained when queued are dropped on delivery.
                 msg.Recipient.Release();
+                msg.Message.Sender.Release();
             }
 
             // Removes all delivered messages at once; with count zero or nothing due, i is 0 and

@@ -35,11 +35,11 @@ namespace X3D {
 		}
 
         internal override void Unload() {
-            // It neither calls base.Unload nor disposes original, so IsLoaded stays true after
-            // this.
             foreach (SecondaryBuffer buffer in buffers) {
                 buffer.Dispose();
             }
+            original.Dispose();
+            base.Unload();
         }
 
         public void Play(Vector3 unitPosition) {

@@ -45,7 +45,20 @@ namespace X3D
 			catch ( Exception e )
 			{
 				enMessageLog.WriteError( "Unable to initialize DirectSound", e ) ;
+				// A device without its cooperative level can't be used, so sound is unavailable.
+				enHelpers.SafeDispose( device ) ;
+				device = null ;
 			}
+		}
+
+		protected override void Dispose( bool disposing )
+		{
+			if ( disposing )
+			{
+				enHelpers.SafeDispose( device ) ;
+				device = null ;
+			}
+			base.Dispose( disposing ) ;
 		}
 	}
 }

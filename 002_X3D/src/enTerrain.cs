@@ -143,9 +143,9 @@ namespace X3D
 			numVerticesPerTile = tileHeightSize * tileHeightSize ;
 			numTrisPerTile = (tileHeightSize - 1) * (tileHeightSize - 1) * 2 ;
 			numIndicesPerTile = numTrisPerTile * 3 ;
-			// Integer division truncates, and a tile larger than 4096 triangles would give 0 tiles
-			// per batch.
-			maxTilesInVB = NUM_TRIANGLES_PER_VB / numTrisPerTile ;
+			// Integer division truncates; a tile larger than 4096 triangles still gets a batch of
+			// its own.
+			maxTilesInVB = Math.Max( 1, NUM_TRIANGLES_PER_VB / numTrisPerTile ) ;
 
 			// create the terrain tile
 			tiles = new Tile[tileDimensions][] ;
@@ -315,12 +315,11 @@ namespace X3D
 
 			device.VertexFormat = tileVB.Description.VertexFormat ;
 
-			// tileDimensions / 2 is integer division, so for an odd tile count the terrain is
-			// offset by half a tile.
-			float halfBaseSize = tileDimensions / 2 * tileWorldSize ;
-			// Texture coordinates advance by one sample of the whole map, so each tile maps to its
+			// Centred on the origin, as GetHeight and GetVertex take it.
+			float halfBaseSize = worldSize * 0.5f ;
+			// Texture coordinates advance by one cell of the whole map, so each tile maps to its
 			// own 1/tileDimensions slice.
-			float vincr = (float)1.0 / ((tileHeightSize - 1) * tileDimensions + 1) ;
+			float vincr = (float)1.0 / ((tileHeightSize - 1) * tileDimensions) ;
 			float htexincr = (float)1.0 / tileDimensions ;
 
 			int currentTile = 0 ;
@@ -391,8 +390,6 @@ namespace X3D
 
 		/// <summary>
 		/// Builds an approximate bounding sphere over an inclusive range of height-map samples.
-		/// Because of the else-if chains, the first sample can update only min, so a monotonic
-		/// range can leave max at float.MinValue.
 		/// </summary>
 		internal enSphere CalculateBoundingSphere( int startX, int endX, int startZ, int endZ )
 		{
@@ -406,17 +403,14 @@ namespace X3D
 					Vector3 vtx = GetVertex( x, z ) ;
 					if ( vtx.X < min.X )
 						min.X = vtx.X ;
-					else
 					if ( vtx.X > max.X )
 						max.X = vtx.X ;
 					if ( vtx.Y < min.Y )
 						min.Y = vtx.Y ;
-					else
 					if ( vtx.Y > max.Y )
 						max.Y = vtx.Y ;
 					if ( vtx.Z < min.Z )
 						min.Z = vtx.Z ;
-					else
 					if ( vtx.Z > max.Z )
 						max.Z = vtx.Z ;
 				}

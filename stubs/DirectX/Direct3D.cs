@@ -239,7 +239,7 @@ namespace Microsoft.DirectX.Direct3D
 		public static implicit operator EffectHandle(string name) { return new EffectHandle(); }
 	}
 
-	public class EffectPool { }
+	public class EffectPool : IDisposable { public void Dispose() { } }
 
 	public class Effect : IDisposable
 	{

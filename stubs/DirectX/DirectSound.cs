@@ -9,9 +9,10 @@ namespace Microsoft.DirectX.DirectSound
 	public enum CooperativeLevel { Priority = 2 }
 	[Flags] public enum BufferPlayFlags { Looping = 1 }
 
-	public class Device
+	public class Device : IDisposable
 	{
 		public void SetCooperativeLevel(Control owner, CooperativeLevel level) { }
+		public void Dispose() { }
 	}
 
 	public class BufferDescription
