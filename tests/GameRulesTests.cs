@@ -74,6 +74,8 @@ public class GameRulesTests
 		game.Eval(() => Run(10));
 		// The stroke takes the red units near its start to its end; the new pirate and the others stay
 		Assert.Equal("2 pirates at the end, 4 units in place", game.Eval(() => Moved()));
+		// a stroke begun off the cube is no stroke, whatever face the last one ended on
+		Assert.Equal(false, game.Eval(() => StrokeBegunAt(0, 0)));
 
 		float x = (float)game.Eval(() => IxdaNo.Instance.Camera.Position.X);
 		game.Drag(MouseButtons.Right, 640, 512, 740, 512);	// orbits
@@ -109,11 +111,13 @@ public class GameRulesTests
 	}
 
 	[Fact]
-	public void SyncAndCommandMessagesSurviveTheirBuffers()
+	public void MessagesSurviveTheirBuffersAndArriveInTheirFrame()
 	{
 		GameRun game = Skirmish(Easy);
 		Assert.Equal("", game.Eval(() => SyncRoundTrip()));
 		Assert.Equal("", game.Eval(() => CommandRoundTrip()));
+		Assert.Equal("frame 0: A; frame 0 waits", game.Eval(() => CommandsByFrame()));
+		Assert.Equal("sender 0, recipient 0", game.Eval(() => DelayedMessageReferences()));
 		Quit(game);
 	}
 
@@ -214,6 +218,14 @@ public class GameRulesTests
 			if (Player.Players[i] != Me)
 				n += Face(face).GetAllUnitsForPlayer(Player.Players[i], UnitType.All).Count;
 		return n;
+	}
+
+	public static bool StrokeBegunAt(int x, int y)
+	{
+		CommandCreator.Instance.BeginCommand(x, y, Me.CurrentInkColor, false);
+		bool begun = CommandCreator.Instance.CreatingCommand;
+		CommandCreator.Instance.EndCommand();
+		return begun;
 	}
 
 	public static string Counts()
@@ -400,6 +412,35 @@ public class GameRulesTests
 		if (none.FrameToExecute != 19 || none.Command.Type != CommandType.Null || none.Command.PlayerNetworkID != 7)
 			s += "null command differs";
 		return s;
+	}
+
+	/// <summary>Commands that come in for this network frame and the next, the later one first, run each in
+	/// its own frame; with only the next frame's come in, this frame waits for the player's.</summary>
+	public static string CommandsByFrame()
+	{
+		Run(1);
+		uint frame = IxdaNo.Instance.NetworkFrameNumber;
+		CommandQueue queue = new CommandQueue();
+		queue.QueueCommandForFrame(new Command(Me.NetworkID), frame + 1);
+		queue.QueueCommandForFrame(new RallyCommand(CommandType.Rally, Me.NetworkID, InkColor.Red, Face(0), new Vector3()), frame);
+		ArrayList commands;
+		string s = queue.GetCommandsForThisFrame(out commands) ? "frame 0:" : "frame 0 waits";
+		foreach (Command command in commands ?? new ArrayList())
+			s += (command is RallyCommand) ? " A" : " B";
+		queue = new CommandQueue();
+		queue.QueueCommandForFrame(new Command(Me.NetworkID), frame + 1);
+		return s + (queue.GetCommandsForThisFrame(out commands) ? "; frame 0 runs " + commands.Count : "; frame 0 waits");
+	}
+
+	/// <summary>What a delayed message leaves on its sender's and recipient's counts once delivered.</summary>
+	public static string DelayedMessageReferences()
+	{
+		ArrayList units = Face(0).GetAllUnitsForPlayer(Me, UnitType.All);
+		Unit sender = (Unit)units[0], recipient = (Unit)units[1];
+		int senderCount = sender.ReferenceCount, recipientCount = recipient.ReferenceCount;
+		enScheduler.Instance.SendDelayedAIMessage(new enAIMessage(sender, 1000, null), recipient, IxdaNo.Instance.CurrentTime);
+		Run(1);
+		return "sender " + (sender.ReferenceCount - senderCount) + ", recipient " + (recipient.ReferenceCount - recipientCount);
 	}
 
 	#endregion

@@ -57,9 +57,11 @@ public class JobTests
 		game.Click(1016, 629);	// Cancel
 		Assert.Equal(0, game.Eval(() => GameRun.Get(GameRun.Get(enGameForm.CurrentGameMode, "HUD"), "mode")));
 		game.Click(960, 731);
-		game.Click(903, 629);	// OK with nothing changed
+		game.Click(903, 629);	// OK with nothing changed: back to the start menu
 		Assert.False(game.Ended);
 		Assert.Equal(false, game.Eval(() => GameRun.Get(GameRun.Get(enGameForm.CurrentGameMode, "HUD"), "showError")));
+		Assert.Equal(0, game.Eval(() => GameRun.Get(GameRun.Get(enGameForm.CurrentGameMode, "HUD"), "mode")));
+		game.Click(960, 731);
 		game.Click(1060, 520);	// Full Screen
 		game.Click(903, 629);	// OK: the restart notice
 		Assert.Equal(true, game.Eval(() => GameRun.Get(GameRun.Get(enGameForm.CurrentGameMode, "HUD"), "showError")));
@@ -105,6 +107,8 @@ public class JobTests
 		GameRun game = GameRun.Launch();
 		game.Click(960, 424);	// Skirmish
 		game.WaitFor("LobbyGameMode");
+		// a computer player, who starts inactive, leaves the count of active players as it is
+		Assert.Equal(1, game.Eval(() => { Player.RemovePlayer(new Player(0, false)); return Player.NumActivePlayers; }));
 		game.Click(640, 452);	// Easy
 		game.WaitFor("IxdaNo");
 		GameRun.Until(() => (bool)game.Eval(() => !IxdaNo.Instance.Paused), 30);
@@ -217,6 +221,8 @@ public class NetworkJobTests
 		host.Key(Keys.Escape, (char)27);
 		GameRun.Until(() => one.Eval(() => GameRun.Notice()) != null, 20);
 		Assert.StartsWith("The session has been terminated", (string)one.Eval(() => GameRun.Notice()));
+		// the lobby it came from has let go of the network
+		Assert.Equal(false, one.Eval(() => GameRun.Get(GameRun.Get(GameRun.Get(typeof(LobbyGameMode), "instance"), "HUD"), "showError")));
 	}
 
 	/// <summary>A shortcut to the end of a match: every well is handed to the host's player, on this copy.</summary>
@@ -268,6 +274,29 @@ public class NetworkJobTests
 		one.Click(1180, 979);	// Done
 		one.WaitFor("StartGameMode");
 	}
+
+	[Fact]
+	public void ACopyThatLeavesASkirmishLobbyIsLetGo()
+	{
+		GameRun game = GameRun.Launch(GameRun.NewFolder("Skirmish", Port + 3));
+		game.Click(960, 424);	// Skirmish
+		game.WaitFor("LobbyGameMode");
+		GameRun one = Join("One", Port + 3);
+		one.WaitFor("LobbyGameMode");
+		GameRun.Until(() => (int)game.Eval(() => LobbyPlayersJoined()) == 2, 10);
+		one.Key(Keys.Escape, (char)27);
+		one.WaitFor("StartGameMode");
+		one.Key(Keys.Escape, (char)27);
+		GameRun.Until(() => game.Ended || (int)game.Eval(() => LobbyPlayersJoined()) == 1, 10);
+		Assert.Equal("LobbyGameMode", game.Mode);
+		Assert.Equal("", File.ReadAllText(Path.Combine(game.Folder, "Log/X3DErrorLog.txt")));
+		game.Key(Keys.Escape, (char)27);
+		game.WaitFor("StartGameMode");
+		game.Key(Keys.Escape, (char)27);
+		Assert.True(game.WaitForEnd());
+	}
+
+	static int LobbyPlayersJoined() { return ((System.Collections.ArrayList)GameRun.Get(((LobbyGameMode)enGameForm.CurrentGameMode).Network, "players")).Count; }
 
 	[Fact]
 	public void AloneFindListsNothingAndTheHostLobbyCancels()

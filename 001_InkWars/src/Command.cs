@@ -266,6 +266,8 @@ namespace InkWars
 
 		public void DeleteDeviceObject(enDevice device)
 		{
+			enHelpers.SafeDispose(vb);
+			vb = null;
 		}
 		#endregion
 	}

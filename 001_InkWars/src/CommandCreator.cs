@@ -62,6 +62,7 @@ namespace InkWars
 			ResetCommand();
 			this.attack = attack;
 			Vector3 point = new Vector3();
+			lastFace = null;
 			Get3DPointAndFace(x, y, ref point, ref lastFace);
 			if(lastFace != null)
 			{

@@ -26,10 +26,10 @@ namespace InkWars
 				FrameList list = null;
 				int i = 0;
 				for(; i < frames.Count && ((FrameList)frames[i]).NetworkFrameNumber < networkFrame; i++);
-				if(i >= frames.Count)
+				if(i >= frames.Count || ((FrameList)frames[i]).NetworkFrameNumber != networkFrame)
 				{
 					list = new FrameList(networkFrame);
-					frames.Add(list);
+					frames.Insert(i, list);
 				}
 				else
 					list = (FrameList)frames[i];
@@ -52,7 +52,7 @@ namespace InkWars
 			FrameList list = null;
 			lock(frames)
 			{
-				if(frames.Count == 0 || ((FrameList)frames[0]).NetworkFrameNumber > multiplayerGameMode.FrameNumber)
+				if(frames.Count == 0 || ((FrameList)frames[0]).NetworkFrameNumber > multiplayerGameMode.NetworkFrameNumber)
 					frames.Insert(0, new FrameList(multiplayerGameMode.NetworkFrameNumber));
 				list = ((FrameList)frames[0]);
 				for(int i = 0; i < list.Commands.Count; i++)

@@ -411,7 +411,7 @@ namespace InkWars
 			for (int i2 = 0; i2 < gasClouds.Count; i2++)
 			{
 				((TearGasParticleSystem)gasClouds[i2]).Visible = 
-					(visibleUnits.Count > 0);
+					!noVisibleUnits;
 			}
 		}
 

@@ -280,6 +280,10 @@ namespace InkWars
 
             void OnNetworkPlayerDropped(enNetwork sender, int playerNetworkID)
             {
+                // In skirmish the players list is null, so there is nothing to remove.
+                if (skirmish)
+                    return;
+
                 for (int i = 0; i < players.NumberItems; i++)
                 {
                     // ItemData was stored as the int NetworkID, so it unboxes back to int.
@@ -323,6 +327,8 @@ namespace InkWars
                         new enNetwork.PlayerEventHandler(OnNetworkPlayerConnected);
                     lobbyGameMode.Network.PlayerDropped -=
                         new enNetwork.PlayerEventHandler(OnNetworkPlayerDropped);
+                    lobbyGameMode.Network.PlayerUpdated -=
+                        new enNetwork.PlayerEventHandler(OnNetworkPlayerUpdated);
                 }
                 base.Dispose(disposing);
             }

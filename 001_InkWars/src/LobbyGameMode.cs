@@ -137,6 +137,13 @@ namespace InkWars
 				if (HUD != null)
 					HUD.Dispose();
 
+				// The network can outlive the lobby, so the lobby's handlers come off it.
+				if (network != null)
+				{
+					network.LoadGame -= new Network.MessageHandler(OnNetworkLoadGame);
+					network.SessionTerminated -= new XNetwork.enNetwork.SessionTerminatedHandler(OnNetworkSessionTerminated);
+				}
+
 				//dispose of network (only if we're not moving on to next game mode)
 				if (enteringGame == false)
 					enHelpers.SafeDispose(network);

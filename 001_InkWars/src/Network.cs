@@ -49,7 +49,8 @@ namespace InkWars
                     {
                         lock (players)
                         {
-                            readyPlayers.Add(Player.InteractivePlayer);
+                            if (!readyPlayers.Contains(Player.InteractivePlayer))
+                                readyPlayers.Add(Player.InteractivePlayer);
                             StartGameIfEveryoneIsReady();
                         }
                     }
@@ -216,7 +217,8 @@ namespace InkWars
             {
                 lock (players)
                 {
-                    readyPlayers.Add(msg.Sender);
+                    if (!readyPlayers.Contains(msg.Sender))
+                        readyPlayers.Add(msg.Sender);
                     enConsole.WriteLine(String.Format("Player {0} ({1}) is ready.", ((Player) msg.Sender).Name, msg.Sender.NetworkID));
                     StartGameIfEveryoneIsReady();
                 }
@@ -385,6 +387,7 @@ namespace InkWars
             {
                 PlayerDroppedMessage msg = new PlayerDroppedMessage(player.NetworkID);
                 this.SendMessageA(msg, 0);
+                readyPlayers.Remove(player);
 
                 Player winPlayer = (Player) player;
                 if (IsPlaying)

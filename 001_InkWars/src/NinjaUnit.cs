@@ -23,15 +23,15 @@ namespace InkWars
 			}
 		}
 
-		/// <summary>
-		/// Unlike the other constructor, this one loads no die sound, so dieSound stays null.
-		/// </summary>
 		public NinjaUnit(int id, Player owner) : base(
 			id, owner, UnitType.Ninja,
 			enGameForm.ResourceManager.CreateModel(new enModelID("Models", "Ninja.mdl")), UnitStateMachine.Ninja)
 		{
 			if (enGameForm.SoundDevice.IsSoundAvailable)
+			{
 				attackSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "NinjaAttack.wav", 5));
+				dieSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "ninja_die.wav", 4));
+			}
 		}
 
 		// The state machine state for this unit

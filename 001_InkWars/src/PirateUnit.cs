@@ -33,9 +33,6 @@ namespace InkWars
 			}
 		}
 
-		/// <summary>
-		/// This overload doesn't load dieSound, so it stays null for units built this way.
-		/// </summary>
 		public PirateUnit(int id, Player owner) : base(
 			id, owner, UnitType.Pirate,
 			enGameForm.ResourceManager.CreateModel(new enModelID("Models", "Pirate.mdl")), UnitStateMachine.Pirate)
@@ -44,6 +41,8 @@ namespace InkWars
 			{
 				attackSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "PirateAttack.wav", 5));
 				idleSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "PirateIdle.wav", 2));
+				// The pirate reuses the ninja death sound.
+				dieSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "ninja_die.wav", 4));
 			}
 		}
 

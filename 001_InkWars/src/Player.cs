@@ -28,17 +28,17 @@ namespace InkWars
 						break;
 					}
 				}
+
+				// The slot and the counts are taken inside the lock.
+				++Player.numPlayers;
+				this.isHuman = isHuman;
+				// Only human players start active and count toward the active total.
+				isActive = isHuman;
+				if (isHuman)
+					++Player.numActivePlayers;
+
+				players[this.id] = this;
 			}
-
-			// The count is updated outside the lock.
-			++Player.numPlayers;
-			this.isHuman = isHuman;
-			// Only human players start active and count toward the active total.
-			isActive = isHuman;
-			if (isHuman)
-				++Player.numActivePlayers;
-
-			players[this.id] = this;
 
 			this.InkReserves[(int)InkColor.Yellow]	= GameSettings.Instance.StartingYellowInk;
 			this.InkReserves[(int)InkColor.Red]		= GameSettings.Instance.StartingRedInk;
@@ -81,8 +81,9 @@ namespace InkWars
 				if (i == Player.players.Length - 1)
 					players[i] = null;
 				--Player.numPlayers;
-				// Always decremented, even if the removed player was not active.
-				--Player.numActivePlayers;
+				// Only an active player counts toward the active total.
+				if (player.IsActive)
+					--Player.numActivePlayers;
 			}
 		}
 

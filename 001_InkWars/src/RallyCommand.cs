@@ -12,6 +12,14 @@ namespace InkWars
 		{
 			if(type != CommandType.Rally && type != CommandType.Attack)
 				throw new Exception("Invalid type given for RallyCommand");
+			this.face = face;
+			this.point = point;
 		}
+
+		public CubeFace Face { get { return face; } }
+		public Vector3 Point { get { return point; } }
+
+		private CubeFace face;
+		private Vector3 point;
 	}
 }

@@ -40,9 +40,6 @@ namespace InkWars
 			}
 		}
 
-		/// <summary>
-		/// This overload doesn't load dieSound, so it stays null for robots built this way.
-		/// </summary>
 		public RobotUnit(int id, Player owner) : base(
 			id, owner, UnitType.Robot,
 			enGameForm.ResourceManager.CreateModel(new enModelID("Models", "Robot.mdl")), UnitStateMachine.Robot)
@@ -54,6 +51,7 @@ namespace InkWars
 				gasSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "RobotGas.wav", 3));
 				walkSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "RobotWalk.wav", 3, true));
 				attackInkSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "RobotAttackInk.wav", 4));
+				dieSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "Robot_Die.wav", 3));
 			}
 		}
 

@@ -366,6 +366,9 @@ namespace InkWars
 							// off it.
 							if (other.OnThePath)
 							{
+								// The other unit's closest point is only kept while it is off the
+								// path, so it is found again on the shared command's path.
+								other.closestPathPoint = ((MoveCommand) CurrentCommand).Path.GetClosestPoint(other.CubeFace, other.Position);
 								// Skip units that are not ahead of us on the path
 								if (other.closestPathPoint.PointRank < closestPathPoint.PointRank)
 									continue;

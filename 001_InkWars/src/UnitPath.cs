@@ -169,6 +169,9 @@ namespace InkWars
 		}
 		public void Render()
 		{
+			// A line strip needs two points at least
+			if(points.Count < 2)
+				return;
 			Device device = X3D.enGameForm.Device.D3DDevice;
 			if(points.Count > maxVertices)
 			{

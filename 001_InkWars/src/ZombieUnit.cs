@@ -16,8 +16,6 @@ namespace InkWars
 			{
 				attackSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "ZombieAttack.wav", 5));
 				idleSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "ZombieIdle.wav", 3));
-				// Only this constructor loads the death sound; a zombie built with an explicit id
-				// has no dieSound set here.
 				dieSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "die.wav", 4));
 			}
 		}
@@ -31,6 +29,7 @@ namespace InkWars
 			{
 				attackSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "ZombieAttack.wav", 5));
 				idleSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "ZombieIdle.wav", 3));
+				dieSound = enGameForm.ResourceManager.CreateSound(new enSoundID("Sounds", "die.wav", 4));
 			}
 		}
 

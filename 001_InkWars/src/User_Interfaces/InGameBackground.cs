@@ -45,14 +45,16 @@ namespace InkWars.User_Interfaces
 
 			// Set the vertex type
 			device.VertexFormat = CustomVertex.TransformedTextured.Format;
+			// Set the buffer
+			device.SetStreamSource (0, vertexBuffer, 0);
 
 			// Backfaces are looking victimous.  So we cull the lights off of them.
 			// WAY Cool.
 			device.RenderState.CullMode = Cull.CounterClockwise;
 			// We do not want any screen transformations, so use the Identity matrix.
 			device.Transform.World = Matrix.Identity;
-			// Unlike the base class, this sets no stream source or alpha blending. It draws with
-			// whatever the device already holds.
+			// Unlike the base class, this sets no alpha blending. It draws with whatever blending
+			// the device already holds.
 			device.Transform.View = Matrix.Identity;
 			device.Transform.Projection = Matrix.Identity;
 			// We don't want lighting (Light People!) when we aren't using models,

@@ -406,7 +406,7 @@ namespace InkWars.User_Interfaces
 
             // Example: 7 units with 3 owned ink wells and MaxUnitsPerInkWell 10 displays "7 / 30".
             numUnits[4] = dialog.AddStatic(
-                numZombiesID,     //ID
+                numTotalID,     //ID
                 Player.InteractivePlayer.NumUnits + " / " + Player.InteractivePlayer.NumOwnedInkWells * GameSettings.Instance.MaxUnitsPerInkWell,      //Default Text
                 0.025f, 0.02f,      //Location Relative to Screen
                 50, 20);          //Size

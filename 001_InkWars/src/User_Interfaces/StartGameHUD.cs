@@ -266,7 +266,8 @@ namespace InkWars.User_Interfaces
 			bool mustRestart = false;
 			// Only the options OK button has ID 1. Each setting that differs from the live device
 			// is saved to PlayerSettings. The new settings take effect only after a restart, so
-			// the game exits rather than resetting the device.
+			// the game exits rather than resetting the device; with nothing changed OK goes back
+			// to the front menu.
 			if( button.ID == 1 )
 			{
 				if(enGameForm.Device.Description.DisplayMode.RefreshRate != (int)refreshCombo.GetSelectedData())
@@ -296,6 +297,8 @@ namespace InkWars.User_Interfaces
 					exiting=true;
 					ShowError("Settings have been changed.\nInkWars will now exit.\nPlease restart the game.", false);
 				}
+				else
+					mode=0;
 			}
 	
 			// This is the host dialog's Start button.

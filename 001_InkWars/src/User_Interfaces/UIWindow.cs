@@ -257,6 +257,8 @@ namespace InkWars.User_Interfaces
 			if (disposing)
 			{
 				enHelpers.SafeRelease(texture);
+				foreach (UIWindow child in children)
+					child.Dispose();
 			}
 			base.Dispose(disposing);
 		}
