@@ -100,17 +100,18 @@ public class EngineTests
 		return stream + " " + texture;
 	}
 
-	static float[][][][] Tiles(int count, int size)
+	/// <summary>A terrain's per-tile arrays (heights or normals), all zero.</summary>
+	static T[][][][] Tiles<T>(int count, int size)
 	{
-		float[][][][] tiles = new float[count][][][];
+		T[][][][] tiles = new T[count][][][];
 		for (int z = 0; z < count; z++)
 		{
-			tiles[z] = new float[count][][];
+			tiles[z] = new T[count][][];
 			for (int x = 0; x < count; x++)
 			{
-				tiles[z][x] = new float[size][];
+				tiles[z][x] = new T[size][];
 				for (int row = 0; row < size; row++)
-					tiles[z][x][row] = new float[size];
+					tiles[z][x][row] = new T[size];
 			}
 		}
 		return tiles;
@@ -119,14 +120,7 @@ public class EngineTests
 	/// <summary>Draws the first tile of a terrain and tells where its first vertex stands.</summary>
 	static string DrawTerrain(int count, int size)
 	{
-		Vector3[][][][] normals = new Vector3[count][][][];
-		for (int z = 0; z < count; z++)
-		{
-			normals[z] = new Vector3[count][][];
-			for (int x = 0; x < count; x++)
-				normals[z][x] = Array.ConvertAll(new int[size], row => new Vector3[size]);
-		}
-		enTerrain terrain = new enTerrain(1, 0, 1, size, count, Tiles(count, size), normals, new enTextureID("Textures", "RedCircle.png"));
+		enTerrain terrain = new enTerrain(1, 0, 1, size, count, Tiles<float>(count, size), Tiles<Vector3>(count, size), new enTextureID("Textures", "RedCircle.png"));
 		terrain.InitializeDeviceObject(enGameForm.Device);
 		terrain.RestoreDeviceObject(enGameForm.Device);
 		terrain.AddVisibleTile(terrain.GetTile(0, 0));
