@@ -102,9 +102,9 @@ public class NetworkTests
 		TestNetwork host = Host(45712), a = Join(host, 45712), b = Join(host, 45712);
 		Assert.Equal(-2, b.OurID);
 
-		a.SendMessageA(new TextMessage(null, "to all"), enNetwork.AllPlayers);
-		b.SendMessageA(new TextMessage(null, "to host"), host.OurID);
-		host.SendMessageA(new TextMessage(null, "to b"), b.OurID);
+		a.SendMessage(new TextMessage(null, "to all"), enNetwork.AllPlayers);
+		b.SendMessage(new TextMessage(null, "to host"), host.OurID);
+		host.SendMessage(new TextMessage(null, "to b"), b.OurID);
 		Settle(host, a, b);
 
 		Assert.Equal(new object[] { "-1:to all", "-2:to host" }, host.Received.ToArray());

@@ -48,7 +48,7 @@ namespace InkWars
 			{
 				statsMessage = new GameStatsMessage(gameStats);
 				// Only the host sends stats; clients receive them through OnGameStatsReceived.
-				network.SendMessageA(statsMessage, 0);
+				network.SendMessage(statsMessage, 0);
 			}
 			 
 

@@ -434,7 +434,7 @@ namespace InkWars
 							((MultiplayerGameMode)enGameForm.CurrentGameMode).CommandFrameDelay,
 						enGameForm.CurrentGameMode.TimeStep + 1.0f / 30.0f,
 						(int)((MultiplayerGameMode)enGameForm.CurrentGameMode).CommandFrameDelay);
-					Network.SendMessageA(msg1, 0);
+					Network.SendMessage(msg1, 0);
 					args.Handled = true;
 					break;
 
@@ -444,7 +444,7 @@ namespace InkWars
 							((MultiplayerGameMode)enGameForm.CurrentGameMode).CommandFrameDelay,
 						enGameForm.CurrentGameMode.TimeStep - 1.0f / 30.0f,
 						(int)((MultiplayerGameMode)enGameForm.CurrentGameMode).CommandFrameDelay);
-					Network.SendMessageA(msg, 0);
+					Network.SendMessage(msg, 0);
 					args.Handled = true;
 					break;
 	

@@ -244,7 +244,7 @@ namespace InkWars
                     }
                     LoadGameMessage loadGameMessage;
                     loadGameMessage = new LoadGameMessage(networkIDs);
-                    lobbyGameMode.Network.SendMessageA(loadGameMessage, 0);
+                    lobbyGameMode.Network.SendMessage(loadGameMessage, 0);
                 }
             }
 

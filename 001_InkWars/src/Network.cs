@@ -57,7 +57,7 @@ namespace InkWars
                     else
                     {
                         var readyMessage = new ReadyMessage(null);
-                        SendMessageA(readyMessage, HostNetworkID);
+                        SendMessage(readyMessage, HostNetworkID);
                     }
                 }
             }
@@ -196,7 +196,7 @@ namespace InkWars
                 // Let everyone know our name
                 enConsole.WriteLine("Sending update to all players...");
                 UpdatePlayerMessage updateMsg = new UpdatePlayerMessage(msg.YourNetworkID, playerName);
-                SendMessageA(updateMsg, 0);
+                SendMessage(updateMsg, 0);
             }
         }
 
@@ -271,7 +271,7 @@ namespace InkWars
                 {
                     // Send the host a welcome message immediately
                     UpdatePlayerMessage response = new UpdatePlayerMessage(Player.InteractivePlayer.NetworkID, Player.InteractivePlayer.Name);
-                    SendMessageA(response, msg.NetworkID);
+                    SendMessage(response, msg.NetworkID);
                 }
 
                 enConsole.WriteLine(String.Format("Player {0} ({1}) connected.", player.ID, player.NetworkID));
@@ -289,7 +289,7 @@ namespace InkWars
                     // Send our info directly to the player who is requesting it
                     enConsole.WriteLine(String.Format("UpdatePlayerMessage -> first message from player {0}", msg.Sender.NetworkID));
                     UpdatePlayerMessage response = new UpdatePlayerMessage(Player.InteractivePlayer.NetworkID, Player.InteractivePlayer.Name);
-                    SendMessageA(response, msg.Sender.NetworkID);
+                    SendMessage(response, msg.Sender.NetworkID);
                 }
                 player.Name = msg.Name;
                 enConsole.WriteLine(String.Format("Player {0} updated: {1} ({2})", player.ID, player.Name, player.NetworkID));
@@ -372,11 +372,11 @@ namespace InkWars
                 // the host is the first player because they've just joined.  Otherwise,
                 // we can use the host's networkID normally.
                 WelcomeMessage welcomeMsg = new WelcomeMessage((Player.NumPlayers == 1) ? winPlayer.NetworkID : HostNetworkID, winPlayer.NetworkID);
-                SendMessageA(welcomeMsg, winPlayer.NetworkID);
+                SendMessage(welcomeMsg, winPlayer.NetworkID);
 
                 // Request player info from them
                 UpdatePlayerMessage updateMsg = new UpdatePlayerMessage(HostNetworkID, playerName);
-                SendMessageA(updateMsg, winPlayer.NetworkID);
+                SendMessage(updateMsg, winPlayer.NetworkID);
             }
         }
 
@@ -386,7 +386,7 @@ namespace InkWars
             lock (players)
             {
                 PlayerDroppedMessage msg = new PlayerDroppedMessage(player.NetworkID);
-                this.SendMessageA(msg, 0);
+                this.SendMessage(msg, 0);
                 readyPlayers.Remove(player);
 
                 Player winPlayer = (Player) player;
@@ -415,7 +415,7 @@ namespace InkWars
                 {
                     enConsole.WriteLine(String.Format("Everyone is loaded!"));
                     StartGameMessage startMsg = new StartGameMessage(1.0f / 30.0f);
-                    SendMessageA(startMsg, 0);
+                    SendMessage(startMsg, 0);
                 }
             }
         }

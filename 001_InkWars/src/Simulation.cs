@@ -304,7 +304,7 @@ namespace InkWars
 			{
 				// Sending happens every call, even on frames where no commands ran, so queued
 				// commands leave without delay.
-				gameMode.Network.SendMessageA((enMessage)pendingCommands[i], 0);
+				gameMode.Network.SendMessage((enMessage)pendingCommands[i], 0);
 			}
 
 			pendingCommands.Clear();

@@ -94,7 +94,7 @@ namespace InkWars
 					msg.AddDeadWorldObject((WorldObject)deadObjs[i]);
 				}
 
-				gameMode.Network.SendMessageA(msg, 0);
+				gameMode.Network.SendMessage(msg, 0);
 			}
 
 			newUnits.Clear();

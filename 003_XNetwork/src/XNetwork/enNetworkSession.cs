@@ -260,7 +260,7 @@ public abstract partial class enNetwork {
     /// <summary>
     /// Receiver AllPlayers (0) means every player, this one included.
     /// </summary>
-    unsafe public void SendMessageA(enMessage message, int receiverNetworkID) {
+    unsafe public void SendMessage(enMessage message, int receiverNetworkID) {
         uint size = WritePacket(PacketControlCode.Message, receiverNetworkID, message);
 
         if (receiverNetworkID == AllPlayers || receiverNetworkID == ourID) {
