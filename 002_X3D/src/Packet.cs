@@ -29,7 +29,7 @@ namespace X3D
 			this.dataLen = dataLen;
 
 			// The header is four 4-byte ints. For example, 100 data bytes gives a size of 116.
-			size = (uint)(NUM_INTS_IN_HEADER * 4 + dataLen);
+			size = NUM_INTS_IN_HEADER * 4 + dataLen;
 		}
 
 		public unsafe static byte[] CopyForReceiver(byte[] data, int receiver)

@@ -257,9 +257,8 @@ namespace X3D
 			description.FaceName = "Arial";
 
 			instance.font = new Microsoft.DirectX.Direct3D.Font( enGameForm.Device.D3DDevice, description );
-			// The 15 matches description.Height and LINE_HEIGHT, so each text line advances by one
-			// font height.
-			instance.textHelper = new enTextHelper( instance.font, instance.sprite, 15 );
+			// LINE_HEIGHT matches description.Height, so each text line advances by one font height.
+			instance.textHelper = new enTextHelper( instance.font, instance.sprite, (int) LINE_HEIGHT );
 		}
 
 		/// <summary>
@@ -488,21 +487,21 @@ namespace X3D
 				return;
 
 			// Render window
-			Device	S = enGameForm.Device.D3DDevice;
+			Device	device = enGameForm.Device.D3DDevice;
 			// The panel is drawn opaque. The sprite pass below turns blending back on for the
 			// text.
-			S.RenderState.AlphaBlendEnable = false;
-			S.VertexFormat = commandVB.Description.VertexFormat;
+			device.RenderState.AlphaBlendEnable = false;
+			device.VertexFormat = commandVB.Description.VertexFormat;
 
-			S.Indices = commandIB;
-			S.SetStreamSource( 0, commandVB, 0 );
-			S.SetTexture( 0, null );
+			device.Indices = commandIB;
+			device.SetStreamSource( 0, commandVB, 0 );
+			device.SetTexture( 0, null );
 
 			// Draw blackish panel
-			S.DrawIndexedPrimitives( PrimitiveType.TriangleList, 0, 0, 4, 0, NUM_COMMAND_TRIANGLES );	// All 4 vertices (0-3), and 2 trinagles starting from index 0 (=> uses vertex indices [0-5])
+			device.DrawIndexedPrimitives( PrimitiveType.TriangleList, 0, 0, 4, 0, NUM_COMMAND_TRIANGLES );	// All 4 vertices (0-3), and 2 trinagles starting from index 0 (=> uses vertex indices [0-5])
 
 			// Draw top lines
-			S.DrawIndexedPrimitives( PrimitiveType.LineList, 0, 4, NUM_COMMAND_LINES, 6, NUM_COMMAND_LINES );	// All 8 vertices (4-11), and 8 lines starting from index 6 (=> uses vertex indices [6-21])
+			device.DrawIndexedPrimitives( PrimitiveType.LineList, 0, 4, NUM_COMMAND_LINES, 6, NUM_COMMAND_LINES );	// All 8 vertices (4-11), and 8 lines starting from index 6 (=> uses vertex indices [6-21])
 
 			// Draw textual Output
 			sprite.Begin( SpriteFlags.AlphaBlend | SpriteFlags.SortTexture );
@@ -533,19 +532,19 @@ namespace X3D
 				return;
 
 			// Render window
-			Device	S = enGameForm.Device.D3DDevice;
-			S.RenderState.AlphaBlendEnable = false;
-			S.VertexFormat = debugVB.Description.VertexFormat;
+			Device	device = enGameForm.Device.D3DDevice;
+			device.RenderState.AlphaBlendEnable = false;
+			device.VertexFormat = debugVB.Description.VertexFormat;
 
-			S.Indices = debugIB;
-			S.SetStreamSource( 0, debugVB, 0 );
-			S.SetTexture( 0, null );
+			device.Indices = debugIB;
+			device.SetStreamSource( 0, debugVB, 0 );
+			device.SetTexture( 0, null );
 
 			// Draw blackish panel
-			S.DrawIndexedPrimitives( PrimitiveType.TriangleList, 0, 0, 4, 0, NUM_DEBUG_TRIANGLES );	// All 4 vertices (0-3), and 2 trinagles starting from index 0 (=> uses vertex indices [0-5])
+			device.DrawIndexedPrimitives( PrimitiveType.TriangleList, 0, 0, 4, 0, NUM_DEBUG_TRIANGLES );	// All 4 vertices (0-3), and 2 trinagles starting from index 0 (=> uses vertex indices [0-5])
 
 			// Draw white lines
-			S.DrawIndexedPrimitives( PrimitiveType.LineList, 0, 4, NUM_DEBUG_VERTS/2, 6, NUM_DEBUG_LINES );	// All 4 vertices (4-7), and 4 lines starting from index 6 (=> uses vertex indices [6-13])
+			device.DrawIndexedPrimitives( PrimitiveType.LineList, 0, 4, NUM_DEBUG_VERTS/2, 6, NUM_DEBUG_LINES );	// All 4 vertices (4-7), and 4 lines starting from index 6 (=> uses vertex indices [6-13])
 
 			// Draw textual Output
 			sprite.Begin( SpriteFlags.AlphaBlend | SpriteFlags.SortTexture );

@@ -206,7 +206,7 @@ namespace X3D {
 				// Handlers are attached before the IsLoaded check. An effect already loaded gets
 				// its handles at once, and later reloads fetch them again.
 				terrainEffect.Loaded += new System.EventHandler( OnTerrainEffectLoaded );
-				terrainEffect.Unloaded += new System.EventHandler( OnTerainEffectUnloaded );
+				terrainEffect.Unloaded += new System.EventHandler( OnTerrainEffectUnloaded );
 			
 				if ( terrainEffect.IsLoaded )
 				{
@@ -249,7 +249,7 @@ namespace X3D {
 		/// <summary>
 		/// Cleared on unload, so handles from a released effect are not used again.
 		/// </summary>
-		private void OnTerainEffectUnloaded( object sender, System.EventArgs e )
+		private void OnTerrainEffectUnloaded( object sender, System.EventArgs e )
 		{
 			vpTransformHandle	= null;	
 			lightDirHandle		= null;	

@@ -73,7 +73,7 @@ namespace X3D
 				v.Normalize();
 
 				// move
-				v.Scale(speed * (float)(unchecked((uint)System.Environment.TickCount - lastTick) * 0.001f));
+				v.Scale(speed * (unchecked((uint)System.Environment.TickCount - lastTick) * 0.001f));
 
 				// move the eye now
 				this.Position = Vector3.Add(this.Position, v);
@@ -125,7 +125,7 @@ namespace X3D
 		public void CalculateRotationFromCurrentTarget()
 		{
 			Vector3 look = Target - Position;
-			Vector3 lookXZ = new Vector3((look).X, 0, (look).Z);
+			Vector3 lookXZ = new Vector3(look.X, 0, look.Z);
 
 			look.Normalize();
 			lookXZ.Normalize();

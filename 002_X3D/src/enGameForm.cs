@@ -471,11 +471,11 @@ namespace X3D
 
 						// Time is kept in minutes
 						float time = m_currentGameMode.CurrentTime / 60f;
-						// Example: CurrentTime 125 gives time 2.0833, hour 2 and minutes 5, shown
+						// Example: CurrentTime 125 gives time 2.0833, minutes 2 and seconds 5, shown
 						// as "02:05".
-						int hour = (int)Math.Floor(time);
-						int minutes = (int)(m_currentGameMode.CurrentTime - hour * 60f);
-						string timeStr = String.Format("{0,2}:{1,2}", hour, minutes);
+						int minutes = (int)Math.Floor(time);
+						int seconds = (int)(m_currentGameMode.CurrentTime - minutes * 60f);
+						string timeStr = String.Format("{0,2}:{1,2}", minutes, seconds);
 						timeStr = timeStr.Replace(' ', '0'); // 3:5 -> 03:05
 						m_textHelper.DrawTextLine(String.Format("CurrentTime = {0}", timeStr));
 

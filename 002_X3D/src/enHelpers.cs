@@ -217,7 +217,7 @@ namespace X3D
 			this.info = info;
 		}
 
-		public enAddress enAddress { get { return address; } }
+		public enAddress Address { get { return address; } }
 
 		// members
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Text;
-using DirectXHelpers = Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 
@@ -259,12 +258,12 @@ namespace X3D {
 				// Finds the end j of the run of instances that share currentModel.
 				for (; j < size && Object.ReferenceEquals(currentModel, instanceArray[j].Model); j++);
 				
-				for (int subset = currentModel.NumSubsets, q = 0; q < subset; q++) {
-					AttributeRange range = currentModel.attributeTable[q];
+				for (int numSubsets = currentModel.NumSubsets, subset = 0; subset < numSubsets; subset++) {
+					AttributeRange range = currentModel.attributeTable[subset];
 					
 					if (useMaterial) {
 						Vector4 color = enGameForm.EffectPool.LightColor;
-						ColorValue diffuseColor = currentModel.materials[q].DiffuseColor;
+						ColorValue diffuseColor = currentModel.materials[subset].DiffuseColor;
 						// Light and ambient colours are tinted by the subset's diffuse colour, and
 						// the alpha comes from the material alone.
 						enGameForm.EffectPool.LightAndMaterialColor = new Vector4(color.X * 
@@ -278,8 +277,8 @@ namespace X3D {
 						enGameForm.EffectPool.AmbientAndMaterialColor = enGameForm.EffectPool.AmbientColor;
 					}
 					if (useTexture) {
-						enGameForm.EffectPool.Texture1 = currentModel.Textures[q] == null ? null :
-							currentModel.Textures[q].D3DTexture;
+						enGameForm.EffectPool.Texture1 = currentModel.Textures[subset] == null ? null :
+							currentModel.Textures[subset].D3DTexture;
 						// Null textures are bound as null, so the subset is drawn without a
 						// texture.
 						device.SetTexture(0, enGameForm.EffectPool.Texture1);

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Text;
-using DirectXHelpers = Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 

@@ -39,7 +39,7 @@ namespace X3D
 				v.Normalize();
 
 				// move
-				v.Scale(speed * (float)(unchecked((uint)System.Environment.TickCount - lastTick) * 0.001f));
+				v.Scale(speed * (unchecked((uint)System.Environment.TickCount - lastTick) * 0.001f));
 			}
 			
 			lastTick = unchecked((uint)System.Environment.TickCount);
@@ -115,9 +115,9 @@ namespace X3D
 		/// </summary>
 		public int GetActiveSide()
 		{
-			float x = (float)Math.Abs(Position.X);
-			float y = (float)Math.Abs(Position.Y);
-			float z = (float)Math.Abs(Position.Z);
+			float x = Math.Abs(Position.X);
+			float y = Math.Abs(Position.Y);
+			float z = Math.Abs(Position.Z);
 			if(x >= y && x >= z)
 			{
 				if(Position.X > 0)
@@ -146,7 +146,7 @@ namespace X3D
 		public void CalculateRotationFromCurrentTarget()
 		{
 			Vector3 look = Target - Position;
-			Vector3 lookXZ = new Vector3((look).X, 0, (look).Z);
+			Vector3 lookXZ = new Vector3(look.X, 0, look.Z);
 
 			look.Normalize();
 			lookXZ.Normalize();

@@ -40,10 +40,10 @@ namespace X3D
 		/// </summary>
 		public void Normalize()
 		{
-			float dist = Normal.Length();
+			float length = Normal.Length();
 
-			Distance /= dist;
-			Normal.Scale(1 / dist);
+			Distance /= length;
+			Normal.Scale(1 / length);
 		}
 
 		public Microsoft.DirectX.Plane ToDirectXPlane()

@@ -40,7 +40,7 @@ namespace X3D
             // Needs a QuadTree with its terrain already assigned before any node is built.
             enTerrain terrain = enGameMode.QuadTree.Terrain;
 			// 2^Level heightfield-tiles are on one side of the quad
-			int tileSize = (int)((terrain.HeightSize-1) >> Level);
+			int tileSize = (terrain.HeightSize-1) >> Level;
 			// compute bounds in the x and z directions
 			int minX = X*tileSize;
 			int maxX = minX+tileSize;

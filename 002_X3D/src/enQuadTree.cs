@@ -149,26 +149,23 @@ namespace X3D {
 			{
 				nodes[level] = new enQuadNode[numNodes];
 
-				int z, x;
-				int n = 0;
+				int z = 0, x;
 				int d  = 1 << level;
 
 				// Only the level whose width equals TileDimensions gets terrain tiles.
 				bool tiledLevel = ( terrain.TileDimensions == d );
 
-				for ( ; n < d; n++ )
+				for ( ; z < d; z++ )
 				{
-					for ( z = 0; z < d; z++ )
+					for ( x = 0; x < d; x++ )
 					{
-						x = z;
-
 						enTerrain.Tile terrainTile = null;
 						if ( tiledLevel )
 						{
-							terrainTile = terrain.GetTile( x, n );
+							terrainTile = terrain.GetTile( x, z );
 						}
 						
-						SetNode( level, x, n, CreateNode( level, x, n, terrainTile ) );
+						SetNode( level, x, z, CreateNode( level, x, z, terrainTile ) );
 					}
 				}
 

@@ -37,12 +37,12 @@ namespace X3D {
 			}
 			// Throws InvalidCastException when obj is not an enResourceID.
 			enResourceID	other = (enResourceID)obj;
-			int				source;
-			source = directory.CompareTo(other.directory);
-			if (source == 0) {
-				source = filename.CompareTo(other.filename);
+			int				result;
+			result = directory.CompareTo(other.directory);
+			if (result == 0) {
+				result = filename.CompareTo(other.filename);
 			}
-			return source;
+			return result;
 		}
 
 		// constructor

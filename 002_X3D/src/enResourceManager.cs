@@ -16,7 +16,7 @@ namespace X3D {
 	//    resources
 	public class enResourceManager {
 		// member variables
-		private Hashtable[]			tables = new Hashtable[6];
+		private Hashtable[]			tables = new Hashtable[(int)enResourceType.NumTypes];
 		private string				dataPath;
 		private EventHandler		resourceReleasedHandler = null;
 
@@ -76,12 +76,12 @@ namespace X3D {
 		internal void LoadAllDeviceObjects() {
 			// The tables run in index order, so the order of resource types decides which loads
 			// come first.
-			for (int i = 0; i < 6; i++) {
+			for (int i = 0; i < (int)enResourceType.NumTypes; i++) {
 				LoadResources(tables[i]);
 			}
 		}
 		internal void UnloadAllDeviceObjects() {
-			for (int i = 0; i < 6; i++) {
+			for (int i = 0; i < (int)enResourceType.NumTypes; i++) {
 				UnloadResources(tables[i]);
 			}
 		}
@@ -98,31 +98,31 @@ namespace X3D {
 		private enResource CreateResource(Hashtable table, Type type, enResourceID resID) {
 			// Cache lookup uses the id's Equals and GetHashCode; a hit only gains a reference and
 			// is not loaded again.
-			enResource	add = (enResource)table[resID];
-			if (add == null) {
-				add = (enResource)Activator.CreateInstance(type, new object[] {resID});
+			enResource	resource = (enResource)table[resID];
+			if (resource == null) {
+				resource = (enResource)Activator.CreateInstance(type, new object[] {resID});
 				// Added to the table after loading, so if Load throws, no unloaded entry stays
 				// in the cache.
-				LoadResource(add);
-				table.Add(resID, add);
-				add.Released += resourceReleasedHandler;
+				LoadResource(resource);
+				table.Add(resID, resource);
+				resource.Released += resourceReleasedHandler;
 			}
 			// Each Create call has to be matched by one Release; releasing unloads the entry and
 			// drops it from the table.
-			add.AddRef();
-			return add;
+			resource.AddRef();
+			return resource;
 		}
 
 		private enResource CreateDeviceResource(Hashtable table, Type type, enResourceID resID) {
-			enResource	add = (enResource)table[resID];
-			if (add == null) {
-				add = (enResource)Activator.CreateInstance(type, new object[] {resID});
-				LoadDeviceResource(add);
-				table.Add(resID, add);
-				add.Released += resourceReleasedHandler;
+			enResource	resource = (enResource)table[resID];
+			if (resource == null) {
+				resource = (enResource)Activator.CreateInstance(type, new object[] {resID});
+				LoadDeviceResource(resource);
+				table.Add(resID, resource);
+				resource.Released += resourceReleasedHandler;
 			}
-			add.AddRef();
-			return add;
+			resource.AddRef();
+			return resource;
 		}
 
 		// When a resource is released from the resource manager, we get 

@@ -14,13 +14,13 @@ namespace X3D {
         public bool loop = false;
         
         // constructor
-		public enSoundID(string directory, string filename, int num, bool loop) : base(directory, filename) {
-            numBuffers = num;
+		public enSoundID(string directory, string filename, int numBuffers, bool loop) : base(directory, filename) {
+            this.numBuffers = numBuffers;
             this.loop = loop;
         }
 
-        public enSoundID(string directory, string filename, int num) : base(directory, filename) {
-            numBuffers = num;
+        public enSoundID(string directory, string filename, int numBuffers) : base(directory, filename) {
+            this.numBuffers = numBuffers;
         }
 
         public enSoundID(string directory, string filename, Usage usage) : base(directory, filename) {

@@ -117,10 +117,6 @@ namespace X3D
 		/// </summary>
 		private int							maxTilesInVB = 32 ;		// calculated as NUM_TRIANGLES_PER_VB/numTrisPerTile
 
-		/// <summary>
-		/// The constructor never assigns textureFilename, so the self-assignment below leaves it
-		/// null.
-		/// </summary>
 		public enTerrain( float scaleFactor, float minWorldHeight, float maxWorldHeight, int tileHeightSize, int tileDimensions, float[][][][] heights, Vector3[][][][] normals, enTextureID texID )
 		{
 			this.scaleFactor = scaleFactor ;
@@ -135,7 +131,6 @@ namespace X3D
 			worldSize = tileDimensions * tileWorldSize ;
 			this.heights = heights ;
 			this.normals = normals ;
-			this.textureFilename = textureFilename ;
 
 			// register this object to the device so we are informed 
 			enGameForm.Instance.RegisterDeviceObject( this ) ;
@@ -330,9 +325,9 @@ namespace X3D
 				// this one is written.
 				CustomVertex.PositionNormalTextured[] heightData = (CustomVertex.PositionNormalTextured[])(tileVB.Lock( 0, LockFlags.Discard )) ;
 
-				int lineV = 0 ;
+				int tilesInBatch = 0 ;
 				int vertexIndex = 0 ;
-				while (lineV < maxTilesInVB && currentTile < visibleTiles.Count)
+				while (tilesInBatch < maxTilesInVB && currentTile < visibleTiles.Count)
 				{
 					// calculate the displacement of this tile
 					Tile tile = (Tile)visibleTiles[ currentTile ] ;
@@ -362,7 +357,7 @@ namespace X3D
 						tileNegativeZCoord -= scaleFactor ;
 						vPos += vincr ;
 					}
-					lineV ++ ;
+					tilesInBatch ++ ;
 					currentTile ++ ;
 				}
 				tileVB.Unlock() ;
@@ -372,9 +367,9 @@ namespace X3D
 						
 				device.Indices = commonIB ;
 				device.SetStreamSource( 0, tileVB, 0 ) ;
-				// Vertex count and triangle count cover only the lineV tiles written in this
+				// Vertex count and triangle count cover only the tilesInBatch tiles written in this
 				// batch.
-				device.DrawIndexedPrimitives( PrimitiveType.TriangleList, 0, 0, numVerticesPerTile * lineV, 0, numTrisPerTile * lineV ) ;
+				device.DrawIndexedPrimitives( PrimitiveType.TriangleList, 0, 0, numVerticesPerTile * tilesInBatch, 0, numTrisPerTile * tilesInBatch ) ;
 					
 				effect.D3DEffect.EndPass() ;
 				effect.D3DEffect.End() ;
