@@ -10,7 +10,7 @@ using X3D;
 using Xunit;
 
 // The match's rules in a skirmish started through the menu. The static methods run in the game's domain
-// (game.Eval); Run steps the match's own frames (IxdaNo.Update, then the time) without drawing or waiting,
+// (game.Eval); Run steps the match's own frames (InGameMode.Update, then the time) without drawing or waiting,
 // so minutes of game time pass in a second. Commands go the way a finished stroke sends them.
 [Collection("Game")]
 public class GameRulesTests
@@ -23,8 +23,8 @@ public class GameRulesTests
 		game.Click(960, 424);	// Skirmish
 		game.WaitFor("LobbyGameMode");
 		game.Click(640, difficulty);
-		game.WaitFor("IxdaNo");
-		GameRun.Until(() => (bool)game.Eval(() => !IxdaNo.Instance.Paused), 30);
+		game.WaitFor("InGameMode");
+		GameRun.Until(() => (bool)game.Eval(() => !InGameMode.Instance.Paused), 30);
 		return game;
 	}
 
@@ -48,7 +48,7 @@ public class GameRulesTests
 		for (int i = 0; i < 3; i++)
 		{
 			GameRun game = Skirmish(difficulties[i]);
-			game.Eval(() => Run(14 - IxdaNo.Instance.CurrentTime));
+			game.Eval(() => Run(14 - InGameMode.Instance.CurrentTime));
 			string at14 = (string)game.Eval(() => Counts());
 			game.Eval(() => Run(2));
 			Assert.Equal(expected[i], at14 + ", " + game.Eval(() => Counts()));
@@ -77,9 +77,9 @@ public class GameRulesTests
 		// a stroke begun off the cube is no stroke, whatever face the last one ended on
 		Assert.Equal(false, game.Eval(() => StrokeBegunAt(0, 0)));
 
-		float x = (float)game.Eval(() => IxdaNo.Instance.Camera.Position.X);
+		float x = (float)game.Eval(() => InGameMode.Instance.Camera.Position.X);
 		game.Drag(MouseButtons.Right, 640, 512, 740, 512);	// orbits
-		Assert.NotEqual(x, game.Eval(() => IxdaNo.Instance.Camera.Position.X));
+		Assert.NotEqual(x, game.Eval(() => InGameMode.Instance.Camera.Position.X));
 		Quit(game);
 	}
 
@@ -92,7 +92,7 @@ public class GameRulesTests
 		GameRun game = Skirmish(Easy);
 		const string taken = "arrived, hit, 0 left; 4 captured after 10 s of pushing";
 		Assert.Equal(taken, game.Eval(() => Take(1)));
-		Assert.Equal(false, game.Eval(() => IxdaNo.Instance.HasWinner));
+		Assert.Equal(false, game.Eval(() => InGameMode.Instance.HasWinner));
 		Assert.Equal(taken, game.Eval(() => Take(3)));
 		Assert.Equal(taken, game.Eval(() => Take(4)));
 		Assert.Equal(taken, game.Eval(() => Take(5)));
@@ -132,7 +132,7 @@ public class GameRulesTests
 	/// <summary>Steps the match's frames for the given game time, or until it pauses.</summary>
 	public static bool Run(float seconds)
 	{
-		IxdaNo mode = IxdaNo.Instance;
+		InGameMode mode = InGameMode.Instance;
 		float end = mode.CurrentTime + seconds;
 		while (mode.CurrentTime < end && !mode.Paused)
 		{
@@ -142,10 +142,10 @@ public class GameRulesTests
 		return true;
 	}
 
-	/// <summary>Sends a command as IxdaNo.OnMouseUp does with a finished stroke: one a network frame.</summary>
+	/// <summary>Sends a command as InGameMode.OnMouseUp does with a finished stroke: one a network frame.</summary>
 	static void Send(Command command)
 	{
-		IxdaNo mode = IxdaNo.Instance;
+		InGameMode mode = InGameMode.Instance;
 		while (mode.CommandForCurrentFrame != null)
 			Run(mode.TimeStep);
 		command.Finalize();
@@ -161,7 +161,7 @@ public class GameRulesTests
 	/// <summary>Where a point of a face is on the screen.</summary>
 	public static int[] Screen(int face, float x, float z)
 	{
-		Vector3 p = Vector3.TransformCoordinate(World3(face, new Vector3(x, 0, z)), IxdaNo.Instance.Camera.CombinedMatrix);
+		Vector3 p = Vector3.TransformCoordinate(World3(face, new Vector3(x, 0, z)), InGameMode.Instance.Camera.CombinedMatrix);
 		float w = enGameForm.Device.CurrentRenderTarget.Width / 2f, h = enGameForm.Device.CurrentRenderTarget.Height / 2f;
 		return new int[] { (int)Math.Round((p.X + 1) * w), (int)Math.Round((1 - p.Y) * h) };
 	}
@@ -320,8 +320,8 @@ public class GameRulesTests
 			if (well.Owner == Me)
 			{
 				captured++;
-				min = Math.Min(min, IxdaNo.Instance.CurrentTime - start);
-				max = Math.Max(max, IxdaNo.Instance.CurrentTime - start);
+				min = Math.Min(min, InGameMode.Instance.CurrentTime - start);
+				max = Math.Max(max, InGameMode.Instance.CurrentTime - start);
 			}
 		}
 		return string.Format("{0} captured after {1:0}{2} s of pushing", captured, min, (Math.Round(min) == Math.Round(max)) ? "" : string.Format("-{0:0}", max));
@@ -329,7 +329,7 @@ public class GameRulesTests
 
 	public static string Won()
 	{
-		return Me.NumOwnedInkWells + " wells, winner " + (IxdaNo.Instance.Winner == Me ? "me" : "not me") + (IxdaNo.Instance.Paused ? ", paused" : "");
+		return Me.NumOwnedInkWells + " wells, winner " + (InGameMode.Instance.Winner == Me ? "me" : "not me") + (InGameMode.Instance.Paused ? ", paused" : "");
 	}
 
 	/// <summary>The statistics screen shows the match's stats as they came over the network (only human
@@ -419,7 +419,7 @@ public class GameRulesTests
 	public static string CommandsByFrame()
 	{
 		Run(1);
-		uint frame = IxdaNo.Instance.NetworkFrameNumber;
+		uint frame = InGameMode.Instance.NetworkFrameNumber;
 		CommandQueue queue = new CommandQueue();
 		queue.QueueCommandForFrame(new Command(Me.NetworkID), frame + 1);
 		queue.QueueCommandForFrame(new RallyCommand(CommandType.Rally, Me.NetworkID, InkColor.Red, Face(0), new Vector3()), frame);
@@ -438,7 +438,7 @@ public class GameRulesTests
 		ArrayList units = Face(0).GetAllUnitsForPlayer(Me, UnitType.All);
 		Unit sender = (Unit)units[0], recipient = (Unit)units[1];
 		int senderCount = sender.ReferenceCount, recipientCount = recipient.ReferenceCount;
-		enScheduler.Instance.SendDelayedAIMessage(new enAIMessage(sender, 1000, null), recipient, IxdaNo.Instance.CurrentTime);
+		enScheduler.Instance.SendDelayedAIMessage(new enAIMessage(sender, 1000, null), recipient, InGameMode.Instance.CurrentTime);
 		Run(1);
 		return "sender " + (sender.ReferenceCount - senderCount) + ", recipient " + (recipient.ReferenceCount - recipientCount);
 	}

@@ -110,8 +110,8 @@ public class JobTests
 		// a computer player, who starts inactive, leaves the count of active players as it is
 		Assert.Equal(1, game.Eval(() => { Player.RemovePlayer(new Player(0, false)); return Player.NumActivePlayers; }));
 		game.Click(640, 452);	// Easy
-		game.WaitFor("IxdaNo");
-		GameRun.Until(() => (bool)game.Eval(() => !IxdaNo.Instance.Paused), 30);
+		game.WaitFor("InGameMode");
+		GameRun.Until(() => (bool)game.Eval(() => !InGameMode.Instance.Paused), 30);
 		Assert.True((int)game.Eval(() => Player.InteractivePlayer.NumUnits) > 0);
 		Assert.True((int)game.Eval(() => Player.InteractivePlayer.NumOwnedInkWells) > 0);
 
@@ -120,17 +120,17 @@ public class JobTests
 		game.Click(50, 562);	// the blue button
 		Assert.Equal(InkColor.Blue, game.Eval(() => Player.InteractivePlayer.CurrentInkColor));
 		game.Key(Keys.Space, ' ');
-		Assert.Equal(true, game.Eval(() => ((Microsoft.Samples.DirectX.UtilityToolkit.ColorCheckbox)GameRun.Get(GameRun.Get(IxdaNo.Instance, "HUD"), "controlButton")).IsChecked));
+		Assert.Equal(true, game.Eval(() => ((Microsoft.Samples.DirectX.UtilityToolkit.ColorCheckbox)GameRun.Get(GameRun.Get(InGameMode.Instance, "HUD"), "controlButton")).IsChecked));
 		game.Key(Keys.F2);
-		Assert.Equal(2, game.Eval(() => IxdaNo.Instance.Camera.GetActiveSide()));
+		Assert.Equal(2, game.Eval(() => InGameMode.Instance.Camera.GetActiveSide()));
 		game.Click(1240, 707);	// the side 6 button
-		Assert.Equal(6, game.Eval(() => IxdaNo.Instance.Camera.GetActiveSide()));
+		Assert.Equal(6, game.Eval(() => InGameMode.Instance.Camera.GetActiveSide()));
 		game.Key(Keys.Tab, '\t');
 		Assert.Equal(true, game.Eval(() => enGameForm.Instance.ShowStats));
-		float step = (float)game.Eval(() => IxdaNo.Instance.TimeStep);
+		float step = (float)game.Eval(() => InGameMode.Instance.TimeStep);
 		game.Key(Keys.Up);
-		GameRun.Until(() => (float)game.Eval(() => IxdaNo.Instance.TimeStep) > step, 10);
-		Assert.True((float)game.Eval(() => IxdaNo.Instance.TimeStep) > step);
+		GameRun.Until(() => (float)game.Eval(() => InGameMode.Instance.TimeStep) > step, 10);
+		Assert.True((float)game.Eval(() => InGameMode.Instance.TimeStep) > step);
 
 		game.Key(Keys.Escape, Esc);
 		game.WaitFor("StartGameMode");
@@ -154,7 +154,7 @@ public class NetworkJobTests
 				return Player.Players[i].ActiveCommands.Count;
 		return -1;
 	}
-	static bool Playing() { return enGameForm.CurrentGameMode is IxdaNo && !IxdaNo.Instance.Paused; }
+	static bool Playing() { return enGameForm.CurrentGameMode is InGameMode && !InGameMode.Instance.Paused; }
 
 	static GameRun Join(string name, int port = Port)
 	{
@@ -205,14 +205,14 @@ public class NetworkJobTests
 
 		// a time step change made on one copy takes effect on all, in the same frame
 		one.Key(Keys.Up);
-		GameRun.Until(() => (float)host.Eval(() => IxdaNo.Instance.TimeStep) > 0.05f, 10);
-		Assert.Equal(2f / 30f, (float)two.Eval(() => IxdaNo.Instance.TimeStep), 4);
+		GameRun.Until(() => (float)host.Eval(() => InGameMode.Instance.TimeStep) > 0.05f, 10);
+		Assert.Equal(2f / 30f, (float)two.Eval(() => InGameMode.Instance.TimeStep), 4);
 
 		// a late copy is refused and goes back to its start menu
 		GameRun late = Join("Late");
 		late.WaitFor("StartGameMode");
 		Assert.Equal("Game already in progress.", late.Eval(() => Refusal));
-		Assert.Equal(3, host.Eval(() => ((System.Collections.ArrayList)GameRun.Get(IxdaNo.Instance.Network, "players")).Count));
+		Assert.Equal(3, host.Eval(() => ((System.Collections.ArrayList)GameRun.Get(InGameMode.Instance.Network, "players")).Count));
 
 		two.Key(Keys.Escape, (char)27);
 		GameRun.Until(() => host.Eval(() => GameRun.Notice()) != null, 10);
@@ -228,7 +228,7 @@ public class NetworkJobTests
 	/// <summary>A shortcut to the end of a match: every well is handed to the host's player, on this copy.</summary>
 	static bool HandTheWellsToTheHost()
 	{
-		Player host = (Player)IxdaNo.Instance.Network.FindPlayerByNetworkID(IxdaNo.Instance.Network.HostNetworkID);
+		Player host = (Player)InGameMode.Instance.Network.FindPlayerByNetworkID(InGameMode.Instance.Network.HostNetworkID);
 		foreach (CubeFace face in InkWars.World.Instance.Faces)
 			foreach (InkWell well in face.GetInkWells())
 			{

@@ -106,7 +106,7 @@ namespace InkWars
 				if(inkWellState.InkWell.IsDead)
 				{
 					// Stats are recorded before removal so the killing unit is credited.
-					IxdaNo.Instance.GameStats.RecordInkWellDeath(inkWellState.InkWell, unit);
+					InGameMode.Instance.GameStats.RecordInkWellDeath(inkWellState.InkWell, unit);
 					StopCapture(inkWellState.InkWell);
 					Simulation.Instance.AddDeadWorldObject(inkWellState.InkWell);
 					inkWellState.InkWell.CubeFace.RemoveInkWell(inkWellState.InkWell);

@@ -173,15 +173,15 @@ namespace InkWars
 				{
 					// The network, load message and difficulty carry over from the lobby. The
 					// lobby's Dispose skips the network because EnteringGame is true.
-					return new IxdaNo(lobbyGameMode.Network, lobbyGameMode.LoadGameMessage, lobbyGameMode.Difficulty);
+					return new InGameMode(lobbyGameMode.Network, lobbyGameMode.LoadGameMessage, lobbyGameMode.Difficulty);
 				}
 				else
 					return new StartGameMode();
 			}
 
-			if (lastGameMode is IxdaNo)
+			if (lastGameMode is InGameMode)
 			{
-				IxdaNo gameMode = (IxdaNo)lastGameMode;
+				InGameMode gameMode = (InGameMode)lastGameMode;
 
 				// Without a winner, play returns straight to the start menu and skips the
 				// statistics screen.

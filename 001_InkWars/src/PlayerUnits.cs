@@ -111,7 +111,7 @@ namespace InkWars
 				if (PlayerStats != null)
 					PlayerStats.InkProduced[i] += ink;
 
-				IxdaNo.Instance.GameStats.RecordInkWellCount(this, (InkColor)i, numInkWellsByColor[i], inkWells.Count);
+				InGameMode.Instance.GameStats.RecordInkWellCount(this, (InkColor)i, numInkWellsByColor[i], inkWells.Count);
 			}
 		}
 	}

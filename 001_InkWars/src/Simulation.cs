@@ -238,7 +238,7 @@ namespace InkWars
 		public bool Update()
 		{
 			// Only if we're on the next frame can we issue commands
-			IxdaNo gameMode = (IxdaNo)enGameForm.CurrentGameMode;
+			InGameMode gameMode = (InGameMode)enGameForm.CurrentGameMode;
 
 			// Commands run only on the scheduled frame. The simulation holds game time until every
 			// peer's commands for that frame have arrived, keeping all machines in lockstep.

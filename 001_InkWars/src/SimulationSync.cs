@@ -46,7 +46,7 @@ namespace InkWars
 		/// the dead objects leave the simulation, and the host sends the new units, the next
 		/// NUM_OBJS_PER_SYNC_MESSAGE objects and the dead objects of these frames.
 		/// </summary>
-		private void Synchronize(IxdaNo gameMode)
+		private void Synchronize(InGameMode gameMode)
 		{
 			if (gameMode.FrameNumber < nextFrameToSendSyncMessage)
 				return;

@@ -39,7 +39,7 @@ namespace InkWars
 					if(((MultiplayerGameMode)enGameForm.CurrentGameMode).Network.IsHost) // Host adds the zombie
 					{
 						Unit killer = (Unit)msg.Sender;
-						IxdaNo.Instance.GameStats.RecordDeath(unitState.Unit, killer); // record who really did it
+						InGameMode.Instance.GameStats.RecordDeath(unitState.Unit, killer); // record who really did it
 
 						// Zombie kills turn non-zombie victims into a new zombie, if the killer's
 						// owner has room for more units.
@@ -53,7 +53,7 @@ namespace InkWars
 							// when the killer is on the same face.
 							killer.Owner.AddUnit(zombie, killer.CubeFace);
 							Simulation.Instance.AddNewUnit(zombie);
-							IxdaNo.Instance.GameStats.RecordZombieConversion(zombie);
+							InGameMode.Instance.GameStats.RecordZombieConversion(zombie);
 						}
 					}
 				}

@@ -469,7 +469,7 @@ namespace InkWars.User_Interfaces
                 case InkColor.Blue:     blueButton.IsChecked = true;    break;
             }
             
-            int newActiveSide = IxdaNo.Instance.Camera.GetActiveSide();
+            int newActiveSide = InGameMode.Instance.Camera.GetActiveSide();
 
             // Side highlights change only when the camera reports a new face. A highlight set by a
             // click therefore lasts until the camera's face differs from activeSide.
@@ -588,28 +588,28 @@ namespace InkWars.User_Interfaces
                 case '1':
                     if (inkSound1 != null)
                     {
-                        inkSound1.Play(IxdaNo.Instance.Camera.Position);
+                        inkSound1.Play(InGameMode.Instance.Camera.Position);
                     }
                     break;
 
                 case '2':
                     if (inkSound2 != null)
                     {
-                        inkSound2.Play(IxdaNo.Instance.Camera.Position);
+                        inkSound2.Play(InGameMode.Instance.Camera.Position);
                     }
                     break;
 
                 case '3':
                     if (inkSound3 != null)
                     {
-                        inkSound3.Play(IxdaNo.Instance.Camera.Position);
+                        inkSound3.Play(InGameMode.Instance.Camera.Position);
                     }
                     break;
 
                 case '4':
                     if (inkSound4 != null)
                     {
-                        inkSound4.Play(IxdaNo.Instance.Camera.Position);
+                        inkSound4.Play(InGameMode.Instance.Camera.Position);
                     }
                     break;
             }
@@ -633,7 +633,7 @@ namespace InkWars.User_Interfaces
 
                 if (inkSound1 != null)
                 {
-                    inkSound1.Play(IxdaNo.Instance.Camera.Position);
+                    inkSound1.Play(InGameMode.Instance.Camera.Position);
                 }
             }
 
@@ -648,7 +648,7 @@ namespace InkWars.User_Interfaces
                 // '1'-'4' pairing in OnKeyPressed.
                 if (inkSound4 != null)
                 {
-                    inkSound4.Play(IxdaNo.Instance.Camera.Position);
+                    inkSound4.Play(InGameMode.Instance.Camera.Position);
                 }
             }
 
@@ -661,7 +661,7 @@ namespace InkWars.User_Interfaces
 
                 if (inkSound2 != null)
                 {
-                    inkSound2.Play(IxdaNo.Instance.Camera.Position);
+                    inkSound2.Play(InGameMode.Instance.Camera.Position);
                 }
             }
 
@@ -674,7 +674,7 @@ namespace InkWars.User_Interfaces
 
                 if (inkSound3 != null)
                 {
-                    inkSound3.Play(IxdaNo.Instance.Camera.Position);
+                    inkSound3.Play(InGameMode.Instance.Camera.Position);
                 }
             }
         }
@@ -708,7 +708,7 @@ namespace InkWars.User_Interfaces
             // Example: side3 has ID 6, so 6 - 4 + 1 = face 3.
             activeSide = clicked.ID - side1ID + 1;
 
-            IxdaNo.Instance.Camera.JumpFace(activeSide);
+            InGameMode.Instance.Camera.JumpFace(activeSide);
         }
 
         private void OnCommandClicked(object sender, EventArgs args)
@@ -743,7 +743,7 @@ namespace InkWars.User_Interfaces
 
             if (controlSound != null)
             {
-                controlSound.Play(IxdaNo.Instance.Camera.Position);
+                controlSound.Play(InGameMode.Instance.Camera.Position);
             }
         }
     }

@@ -12,16 +12,16 @@ using XNetwork;
 namespace InkWars
 {
 	/// <summary>
-	/// Summary description for IxdaNo.
+	/// Summary description for InGameMode.
 	/// </summary>
-	public class IxdaNo : MultiplayerGameMode
+	public class InGameMode : MultiplayerGameMode
 	{
 		/*==================================================================================================*\
 		| PUBLIC FIELDS                                                                                      |
 		\*==================================================================================================*/
 
-		static IxdaNo instance = null;
-		public static IxdaNo Instance
+		static InGameMode instance = null;
+		public static InGameMode Instance
 		{
 			get { return instance; }
 		}
@@ -62,7 +62,7 @@ namespace InkWars
 		| CONSTRUCTORS & DESTRUCTORS                                                                         |
 		\*==================================================================================================*/
 
-		public IxdaNo(Network network, LoadGameMessage loadGameMessage, GameDifficulty difficulty) : base(network)
+		public InGameMode(Network network, LoadGameMessage loadGameMessage, GameDifficulty difficulty) : base(network)
 		{
 			instance = this;
 			this.loadGameMessage = loadGameMessage;
