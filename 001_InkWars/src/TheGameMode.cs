@@ -20,13 +20,13 @@ namespace InkWars
 
 		public enOrbitCamera Camera
 		{
-			get { return freeCam; }
+			get { return orbitCam; }
 		}
 
 		/*==================================================================================================*\
 		| PRIVATE & PROTECTED FIELDS                                                                         |
 		\*==================================================================================================*/
-		enOrbitCamera freeCam = null;
+		enOrbitCamera orbitCam = null;
 
 		bool firstMouseMove = true;
 
@@ -67,11 +67,11 @@ namespace InkWars
 
 			enContext context = new enContext();
 
-			freeCam = new enOrbitCamera(false);
-			freeCam.Speed = 200.0f;
-			freeCam.Position = new Vector3(0.0f, 0.0f, -200.0f);
-			freeCam.Target = new Vector3(0.0f, 0.0f, 0.0f);
-			context.Camera = freeCam;
+			orbitCam = new enOrbitCamera(false);
+			orbitCam.Speed = 200.0f;
+			orbitCam.Position = new Vector3(0.0f, 0.0f, -200.0f);
+			orbitCam.Target = new Vector3(0.0f, 0.0f, 0.0f);
+			context.Camera = orbitCam;
 
 			System.Threading.Thread.Sleep(300);
 
@@ -149,8 +149,8 @@ namespace InkWars
 		{
 			// One wheel notch (delta 120) adds 12 to the camera speed; the other game mode negates
 			// the delta and subtracts instead.
-			freeCam.Speed += args.Delta * 0.1f;
-			freeCam.MoveUD(0);
+			orbitCam.Speed += args.Delta * 0.1f;
+			orbitCam.MoveUD(0);
 		}
 		#endregion			//  OnMouseWheel
 
@@ -165,32 +165,32 @@ namespace InkWars
 				// straight to faces 1 to 6.
 				case Keys.F1:
 				args.Handled = true;
-				freeCam.JumpFace(4);
+				orbitCam.JumpFace(4);
 				break;
 
 				case Keys.F2:
 				args.Handled = true;
-				freeCam.JumpFace(3);
+				orbitCam.JumpFace(3);
 				break;
 
 				case Keys.F3:
 				args.Handled = true;
-				freeCam.JumpFace(2);
+				orbitCam.JumpFace(2);
 				break;
 
 				case Keys.F4:
 				args.Handled = true;
-				freeCam.JumpFace(5);
+				orbitCam.JumpFace(5);
 				break;
 
 				case Keys.F5:
 				args.Handled = true;
-				freeCam.JumpFace(6);
+				orbitCam.JumpFace(6);
 				break;
 
 				case Keys.F6:
 				args.Handled = true;
-				freeCam.JumpFace(1);
+				orbitCam.JumpFace(1);
 				break;
 			}
 		}
@@ -232,8 +232,8 @@ namespace InkWars
 		{
 			// The camera must be updated and its view matrix rebuilt before anything draws, or
 			// this frame would use last frame's view.
-			freeCam.Update();
-			freeCam.CalculateViewMatrix();
+			orbitCam.Update();
+			orbitCam.CalculateViewMatrix();
 		
 			world.Render();
 			HUD.Render();

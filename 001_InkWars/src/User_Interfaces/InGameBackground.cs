@@ -19,8 +19,8 @@ namespace InkWars.User_Interfaces
 			// Register things.
 			enGameForm.Instance.RegisterDeviceObject (this);
 
-			// blockMoves is true here, while the other windows use constructors without this flag.
-			UIWindows.Add (new UIWindow (true, //blockMoves = true
+			// solo is true here, while the other windows use constructors without this flag.
+			UIWindows.Add (new UIWindow (true, //solo = true
 										null,
 										0f,
 										0f,

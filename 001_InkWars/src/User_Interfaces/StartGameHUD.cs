@@ -48,7 +48,7 @@ namespace InkWars.User_Interfaces
 
 		/// <summary>
 		/// Button IDs are only unique within one dialog. The options dialog reuses 1, 2, 5, 6, 9,
-		/// 10 and 11 for its own controls, and OnOkClicked tells them apart by ID alone. Button ID
+		/// 10, 11 and 12 for its own controls, and OnButtonClicked tells them apart by ID alone. Button ID
 		/// 10 means either Start or the resolution label, and 1 means OK.
 		/// </summary>
 		private const int startID = 10;
@@ -83,7 +83,7 @@ namespace InkWars.User_Interfaces
 		public int selected = 0;
 
 		private Dialog frontDialog = null;
-		private Dialog dialog = null;
+		private Dialog optionsDialog = null;
 		private Dialog hostDialog = null;
 		private Dialog findDialog = null;
 
@@ -113,22 +113,22 @@ namespace InkWars.User_Interfaces
 			frontDialog.SetSize(0, 0);
 			Button frontInstructionButton = frontDialog.AddButton(InstructionID, "Instructions", 0.75f, 0.30f, 200, 31);
 			frontInstructionButton.SetOffset(-100, 0);
-			frontInstructionButton.Click += new EventHandler(OnOkClicked);
+			frontInstructionButton.Click += new EventHandler(OnButtonClicked);
 			Button frontPracticeButton = frontDialog.AddButton(PracticeID, "Skirmish", 0.75f, 0.40f, 200, 31);
 			frontPracticeButton.SetOffset(-100, 0);
-			frontPracticeButton.Click += new EventHandler(OnOkClicked);
+			frontPracticeButton.Click += new EventHandler(OnButtonClicked);
 			Button frontFindButton = frontDialog.AddButton(frontFindID, "Find Game", 0.75f, 0.50f, 200, 31);
 			frontFindButton.SetOffset(-100, 0);
-			frontFindButton.Click += new EventHandler(OnOkClicked);
+			frontFindButton.Click += new EventHandler(OnButtonClicked);
 			Button frontHostButton = frontDialog.AddButton(frontHostID, "Host Game", 0.75f, 0.60f, 200, 31);
 			frontHostButton.SetOffset(-100, 0);
-			frontHostButton.Click += new EventHandler(OnOkClicked);
+			frontHostButton.Click += new EventHandler(OnButtonClicked);
 			Button frontOptionsButton = frontDialog.AddButton(frontOptionsID, "Options", 0.75f, 0.70f, 200, 31);
 			frontOptionsButton.SetOffset(-100, 0);
-			frontOptionsButton.Click += new EventHandler(OnOkClicked);
+			frontOptionsButton.Click += new EventHandler(OnButtonClicked);
 			Button frontQuitButton = frontDialog.AddButton(frontQuitID, "Quit", 0.75f, 0.80f, 200, 31);
 			frontQuitButton.SetOffset(-100, 0);
-			frontQuitButton.Click += new EventHandler(OnOkClicked);
+			frontQuitButton.Click += new EventHandler(OnButtonClicked);
 			#endregion
 
 			#region Find Dialog
@@ -141,11 +141,10 @@ namespace InkWars.User_Interfaces
 			findRefresh.Click += new EventHandler(OnFindIP);
 			Button joinButton = findDialog.AddButton(findJoinID, "Join", 0.75f, 0.65f, 73, 31);
 			joinButton.SetOffset(-93, 0);
-			joinButton.Click += new EventHandler(OnOkClicked);
-			Button cancelButton = findDialog.AddButton(findCancelID, "Cancel", 0.75f, 0.65f, 73, 31, 0, true);
-			// findOutputID is 20, so this is a pixel offset of 20, not an ID.
-			cancelButton.SetOffset(findOutputID, 0);
-			cancelButton.Click += new EventHandler(OnCancelClicked);
+			joinButton.Click += new EventHandler(OnButtonClicked);
+			Button findCancelButton = findDialog.AddButton(findCancelID, "Cancel", 0.75f, 0.65f, 73, 31, Keys.None, true);
+			findCancelButton.SetOffset(20, 0);
+			findCancelButton.Click += new EventHandler(OnCancelClicked);
 			findInput = findDialog.AddEditBox(findInputID, "", 0.75f, 0.57f, 200, 36);
 			findInput.SetOffset(-100, 0);
 			findInput.Enter += new EventHandler(OnFindIP);
@@ -159,36 +158,36 @@ namespace InkWars.User_Interfaces
 			hostDialog.SetSize(0, 0);
 			Button startButton = hostDialog.AddButton(startID, "Start", 0.75f, 0.3f, 73, 31);
 			startButton.SetOffset(-123, 0);
-			startButton.Click += new EventHandler(OnOkClicked);
-			Button CancelButton = hostDialog.AddButton(cancelID, "Cancel", 0.75f, 0.3f, 73, 31, 0, true);
-			CancelButton.SetOffset(50, 0);
-			CancelButton.Click += new EventHandler(OnCancelClicked);
+			startButton.Click += new EventHandler(OnButtonClicked);
+			Button hostCancelButton = hostDialog.AddButton(cancelID, "Cancel", 0.75f, 0.3f, 73, 31, Keys.None, true);
+			hostCancelButton.SetOffset(50, 0);
+			hostCancelButton.Click += new EventHandler(OnCancelClicked);
 			#endregion
  
 			#region Options Dialog
-			dialog = new Dialog();
-			dialog.SetLocation(0, 0);
-			dialog.SetSize(0, 0);
-			// 256 is the control ID here. findJoinID (16) fills another argument of this call.
-			windowedButton = dialog.AddRadioButton(5, 256, "Windowed", 0.75f, 0.45f, 300, findJoinID, false);
+			optionsDialog = new Dialog();
+			optionsDialog.SetLocation(0, 0);
+			optionsDialog.SetSize(0, 0);
+			// 256 is the radio group the two buttons share.
+			windowedButton = optionsDialog.AddRadioButton(5, 256, "Windowed", 0.75f, 0.45f, 300, 16, false);
 			windowedButton.SetOffset(-50, 0);
-			fullscreenButton = dialog.AddRadioButton(6, 256, "Full Screen", 0.75f, 0.5f, 300, findJoinID, false);
+			fullscreenButton = optionsDialog.AddRadioButton(6, 256, "Full Screen", 0.75f, 0.5f, 300, 16, false);
 			fullscreenButton.SetOffset(-50, 0);
-			resolutionStatic = dialog.AddStatic(10, "Resolution", 0.75f, 0.30f, 180, 23);
+			resolutionStatic = optionsDialog.AddStatic(10, "Resolution", 0.75f, 0.30f, 180, 23);
 			resolutionStatic.SetOffset(-250, 0);
-			resolution = dialog.AddComboBox(9, 0.75f, 0.30f, 300, 23);
+			resolution = optionsDialog.AddComboBox(9, 0.75f, 0.30f, 300, 23);
 			resolution.SetOffset(-90, 0);
 			resolution.SetDropHeight(106);
-			refreshStatic = dialog.AddStatic(frontFindID, "Refresh Rate", 0.75f, 0.35f, 180, 23);
+			refreshStatic = optionsDialog.AddStatic(12, "Refresh Rate", 0.75f, 0.35f, 180, 23);
 			refreshStatic.SetOffset(-250, 0);
-			refreshCombo = dialog.AddComboBox(11, 0.75f, 0.35f, 300, 23);
+			refreshCombo = optionsDialog.AddComboBox(11, 0.75f, 0.35f, 300, 23);
 			refreshCombo.SetOffset(-90, 0);
-			Button okButton = dialog.AddButton(1, "OK", 0.75f, 0.6f, 73, 31);
+			Button okButton = optionsDialog.AddButton(1, "OK", 0.75f, 0.6f, 73, 31);
 			okButton.SetOffset(-93, 0);
-			Button abutton = dialog.AddButton(2, "Cancel", 0.75f, 0.6f, 73, 31, 0, true);
-			abutton.SetOffset(findOutputID, 0);
-			okButton.Click += new EventHandler(OnOkClicked);
-			abutton.Click += new EventHandler(OnCancelClicked);
+			Button optionsCancelButton = optionsDialog.AddButton(2, "Cancel", 0.75f, 0.6f, 73, 31, Keys.None, true);
+			optionsCancelButton.SetOffset(20, 0);
+			okButton.Click += new EventHandler(OnButtonClicked);
+			optionsCancelButton.Click += new EventHandler(OnCancelClicked);
 			resolution.Changed +=new EventHandler(OnResolutionChanged);
 			windowedButton.Changed +=new EventHandler(OnWindowedChanged);
 			fullscreenButton.Changed +=new EventHandler(OnWindowedChanged);
@@ -196,7 +195,7 @@ namespace InkWars.User_Interfaces
 			
 			// Each resolution is listed once, and only if it is at least 800 wide. Its width and
 			// height are packed into one uint, with width in the low word and height in the high
-			// word. For example, 1024 by 768 packs to 0x030003FF+1, that is 0x03000400.
+			// word. For example, 1024 by 768 packs to 0x03000400.
 			Enumeration.Enumerate(null);
 			EnumAdapterInformation adapterInfo = Enumeration.GetAdapterInformation((uint)enGameForm.Device.Description.AdapterOrdinal);
 			foreach (DisplayMode mode in adapterInfo.displayModeList)
@@ -259,7 +258,7 @@ namespace InkWars.User_Interfaces
 
 		public int mode = 0;
 
-		private void OnOkClicked(object sender, EventArgs e)
+		private void OnButtonClicked(object sender, EventArgs e)
 		{
 			Button button = sender as Button;
 		
@@ -302,7 +301,7 @@ namespace InkWars.User_Interfaces
 			}
 	
 			// This is the host dialog's Start button.
-			if( button.ID == 10)
+			if( button.ID == startID)
 			{
 				StartGameMode.Instance.Quit = true;
 			}
@@ -344,12 +343,12 @@ namespace InkWars.User_Interfaces
 			{
 				// Instructions and skirmish leave the menu right away. The caller tells them apart
 				// by mode 4 or 5.
-				mode=4;
+				mode=StartGameMode.MODE_INSTRUCTIONS;
 				StartGameMode.Instance.Quit = true;
 			}
 			if( button.ID == PracticeID )
 			{
-				mode=5;
+				mode=StartGameMode.MODE_START_SKIRMISH;
 				StartGameMode.Instance.Quit = true;
 			}
 		}
@@ -411,10 +410,10 @@ namespace InkWars.User_Interfaces
 			UIWindow sel = (UIWindow)UIWindows[5];
 			switch (selected)
 			{
-				case 0: sel.Y = (int)(230) + ydif; break;
-				case 1: sel.Y = (int)(330) + ydif; break;
-				case 2: sel.Y = (int)(430) + ydif; break;
-				case 3: sel.Y = (int)(530) + ydif; break;
+				case 0: sel.Y = 230 + ydif; break;
+				case 1: sel.Y = 330 + ydif; break;
+				case 2: sel.Y = 430 + ydif; break;
+				case 3: sel.Y = 530 + ydif; break;
 			}
 			SoloVertices(sel);
 		}
@@ -431,8 +430,7 @@ namespace InkWars.User_Interfaces
 				// the saved host and port unchanged, and the search still runs with them.
 				if (findInput.Text.IndexOf('.') >= 0)
 				{
-					string addr = findInput.Text;
-					string[] parts = addr.Split(new char[] { ':' }, 2);
+					string[] parts = findInput.Text.Split(new char[] { ':' }, 2);
 					IPAddress ipAddr = IPAddress.Parse(parts[0]);
 					PlayerSettings.Instance.HostName = ipAddr.ToString();
 					if (parts.Length > 1)
@@ -507,7 +505,7 @@ namespace InkWars.User_Interfaces
 			if (mode == 1)
 			{
 				RecurseRender(UIWindows[4] as UIWindow, device);
-				dialog.OnRender(fElapsedTime);
+				optionsDialog.OnRender(fElapsedTime);
 			}
 			if (mode == 2)
 			{
@@ -534,7 +532,7 @@ namespace InkWars.User_Interfaces
 			// An open error box takes all mouse input.
 			if (showError) { errorDialog.OnMouseDown(args); return; }
 			if (mode == 0) frontDialog.OnMouseDown(args);
-			if (mode == 1) dialog.OnMouseDown(args);
+			if (mode == 1) optionsDialog.OnMouseDown(args);
 			if (mode == 2) hostDialog.OnMouseDown(args);
 			if (mode == 3) findDialog.OnMouseDown(args);
 
@@ -543,7 +541,7 @@ namespace InkWars.User_Interfaces
 		{
 			if (showError) { errorDialog.OnMouseMove(args); return; }
 			if (mode == 0) frontDialog.OnMouseMove(args);
-			if (mode == 1) dialog.OnMouseMove(args);
+			if (mode == 1) optionsDialog.OnMouseMove(args);
 			if (mode == 2) hostDialog.OnMouseMove(args);
 			if (mode == 3) findDialog.OnMouseMove(args);
 
@@ -552,7 +550,7 @@ namespace InkWars.User_Interfaces
 		{
 			if (showError) { errorDialog.OnMouseUp(args); return; }
 			if (mode == 0) frontDialog.OnMouseUp(args);
-			if (mode == 1) dialog.OnMouseUp(args);
+			if (mode == 1) optionsDialog.OnMouseUp(args);
 			if (mode == 2) hostDialog.OnMouseUp(args);
 			if (mode == 3) findDialog.OnMouseUp(args);
 		}
@@ -574,14 +572,14 @@ namespace InkWars.User_Interfaces
 						default: args.Handled = false; break;
 				}
 			}
-			if (mode == 1) dialog.OnKeyDown(args);
+			if (mode == 1) optionsDialog.OnKeyDown(args);
 			if (mode == 2) hostDialog.OnKeyDown(args);
 			if (mode == 3) findDialog.OnKeyDown(args);
 		}
 		
 		public void OnKeyUp(KeyEventArgs args)
 		{
-			if (mode == 1) dialog.OnKeyUp(args);
+			if (mode == 1) optionsDialog.OnKeyUp(args);
 			if (mode == 2) hostDialog.OnKeyUp(args);
 			if (mode == 3) findDialog.OnKeyUp(args);
 		}
@@ -614,7 +612,7 @@ namespace InkWars.User_Interfaces
 					args.Handled = false;
 					break;
 			}
-			if (mode == 1) dialog.OnKeyPressed(args);
+			if (mode == 1) optionsDialog.OnKeyPressed(args);
 			if (mode == 2) hostDialog.OnKeyPressed(args);
 			if (mode == 3) findDialog.OnKeyPressed(args);
 		}

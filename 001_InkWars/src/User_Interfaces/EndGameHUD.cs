@@ -229,39 +229,39 @@ namespace InkWars.User_Interfaces
 			// 570 and 660. These match the value columns in createRow.
 			float anchorY = 0.035f;
 			int xOffset = 120;
-			int retAdd = 90;
+			int columnStep = 90;
 			StaticText inkProd = dialog.AddStatic (IDcounter++, "Ink Prod", anchorX, anchorY, 200, 20);
 			inkProd.SetOffset (xOffset, 0);
 			inkProd.SetColor (new ColorValue (1,1,1,1));
 			inkProd.SetFormat (DrawTextFormat.VerticalCenter);
 
 			StaticText inkSpent = dialog.AddStatic (IDcounter++, "Ink Spent", anchorX, anchorY, 200, 20);
-			inkSpent.SetOffset (xOffset += retAdd, 0);
+			inkSpent.SetOffset (xOffset += columnStep, 0);
 			inkSpent.SetColor (new ColorValue (1,1,1,1));
 			inkSpent.SetFormat (DrawTextFormat.VerticalCenter);
 
 			StaticText unitsBuilt = dialog.AddStatic (IDcounter++, "Units Built", anchorX, anchorY, 200, 20);
-			unitsBuilt.SetOffset (xOffset += retAdd, 0);
+			unitsBuilt.SetOffset (xOffset += columnStep, 0);
 			unitsBuilt.SetColor (new ColorValue (1,1,1,1));
 			unitsBuilt.SetFormat (DrawTextFormat.VerticalCenter);
 
 			StaticText unitsKilled = dialog.AddStatic (IDcounter++, "Units Killed", anchorX, anchorY, 200, 20);
-			unitsKilled.SetOffset (xOffset += retAdd, 0);
+			unitsKilled.SetOffset (xOffset += columnStep, 0);
 			unitsKilled.SetColor (new ColorValue (1,1,1,1));
 			unitsKilled.SetFormat (DrawTextFormat.VerticalCenter);
 
 			StaticText unitsLost = dialog.AddStatic (IDcounter++, "Units Lost", anchorX, anchorY, 200, 20);
-			unitsLost.SetOffset (xOffset += retAdd, 0);
+			unitsLost.SetOffset (xOffset += columnStep, 0);
 			unitsLost.SetColor (new ColorValue (1,1,1,1));
 			unitsLost.SetFormat (DrawTextFormat.VerticalCenter);
 
 			StaticText maxWells = dialog.AddStatic (IDcounter++, "Max Wells", anchorX, anchorY, 200, 20);
-			maxWells.SetOffset (xOffset += retAdd, 0);
+			maxWells.SetOffset (xOffset += columnStep, 0);
 			maxWells.SetColor (new ColorValue (1,1,1,1));
 			maxWells.SetFormat (DrawTextFormat.VerticalCenter);
 
 			StaticText zombieConv = dialog.AddStatic (IDcounter++, "Zombie Conv", anchorX, anchorY, 200, 20);
-			zombieConv.SetOffset (xOffset += retAdd, 0);
+			zombieConv.SetOffset (xOffset += columnStep, 0);
 			zombieConv.SetColor (new ColorValue (1,1,1,1));
 			zombieConv.SetFormat (DrawTextFormat.VerticalCenter);
 		}
@@ -274,7 +274,7 @@ namespace InkWars.User_Interfaces
 			name.SetFormat (DrawTextFormat.VerticalCenter);
 
 			int xOffset = 120;
-			int retAdd = 90;
+			int columnStep = 90;
 
 			// The cast to int drops any fractional ink before the value is shown.
 			StaticText TotalInkProduced = dialog.AddStatic (IDcounter++, ((int)player.TotalInkProduced) + "", anchorX, anchorY, 100, 20);
@@ -283,32 +283,32 @@ namespace InkWars.User_Interfaces
 			TotalInkProduced.SetFormat (DrawTextFormat.VerticalCenter);
 
 			StaticText TotalInkSpent = dialog.AddStatic (IDcounter++, ((int)player.TotalInkSpent) + "", anchorX, anchorY, 100, 20);
-			TotalInkSpent.SetOffset (xOffset += retAdd, 0);
+			TotalInkSpent.SetOffset (xOffset += columnStep, 0);
 			TotalInkSpent.SetFont (1);
 			TotalInkSpent.SetFormat (DrawTextFormat.VerticalCenter);
 
 			StaticText TotalUnitsBuilt = dialog.AddStatic (IDcounter++, (player.TotalUnitsBuilt) + "", anchorX, anchorY, 100, 20);
-			TotalUnitsBuilt.SetOffset (xOffset += retAdd, 0);
+			TotalUnitsBuilt.SetOffset (xOffset += columnStep, 0);
 			TotalUnitsBuilt.SetFont (1);
 			TotalUnitsBuilt.SetFormat (DrawTextFormat.VerticalCenter);
 
 			StaticText TotalUnitsKilled = dialog.AddStatic (IDcounter++, (player.TotalUnitsKilled) + "", anchorX, anchorY, 100, 20);
-			TotalUnitsKilled.SetOffset (xOffset += retAdd, 0);
+			TotalUnitsKilled.SetOffset (xOffset += columnStep, 0);
 			TotalUnitsKilled.SetFont (1);
 			TotalUnitsKilled.SetFormat (DrawTextFormat.VerticalCenter);
 
 			StaticText TotalUnitsLost = dialog.AddStatic (IDcounter++, (player.TotalUnitsLost) + "", anchorX, anchorY, 100, 20);
-			TotalUnitsLost.SetOffset (xOffset += retAdd, 0);
+			TotalUnitsLost.SetOffset (xOffset += columnStep, 0);
 			TotalUnitsLost.SetFont (1);
 			TotalUnitsLost.SetFormat (DrawTextFormat.VerticalCenter);
 
 			StaticText MaxInkWellsOwned = dialog.AddStatic (IDcounter++, (player.MaxInkWellsOwned) + "", anchorX, anchorY, 100, 20);
-			MaxInkWellsOwned.SetOffset (xOffset += retAdd, 0);
+			MaxInkWellsOwned.SetOffset (xOffset += columnStep, 0);
 			MaxInkWellsOwned.SetFont (1);
 			MaxInkWellsOwned.SetFormat (DrawTextFormat.VerticalCenter);
 
 			StaticText ZombieConv = dialog.AddStatic (IDcounter++, (player.NumZombieConversions) + "", anchorX, anchorY, 100, 20);
-			ZombieConv.SetOffset (xOffset += retAdd, 0);
+			ZombieConv.SetOffset (xOffset += columnStep, 0);
 			ZombieConv.SetFont (1);
 			ZombieConv.SetFormat (DrawTextFormat.VerticalCenter);
 		}
