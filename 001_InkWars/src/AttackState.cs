@@ -30,9 +30,9 @@ namespace InkWars
 			if(unitState.Unit.IsDead)
 				return;
 			// While a ninja target is not in state 2, the attacker returns to idle.
-			if((unitState.Unit.CurrentTarget.Type == UnitType.Ninja) && (unitState.Unit.CurrentTarget.StateMachineState.CurrentState != 2))
+			if((unitState.Unit.CurrentTarget.Type == UnitType.Ninja) && (unitState.Unit.CurrentTarget.StateMachineState.CurrentState != (int)UnitState.Attack))
 			{
-				unitState.Unit.StateMachine.SwitchToState(state, 0);
+				unitState.Unit.StateMachine.SwitchToState(state, (int)UnitState.Idle);
 				return;
 			}
 
@@ -53,7 +53,7 @@ namespace InkWars
 				if(unitState.Unit.CurrentTarget.IsDead || 
 					(unitState.Unit.CubeFace.ID != unitState.Unit.CurrentTarget.CubeFace.ID))
 				{
-					unitState.Unit.StateMachine.SwitchToState(state, 0);
+					unitState.Unit.StateMachine.SwitchToState(state, (int)UnitState.Idle);
 					return true;
 				}
 				
@@ -62,13 +62,13 @@ namespace InkWars
 				// A pending command sends the unit to idle, and idle then starts the command.
 				if(newCommand != null)
 				{
-					unitState.Unit.StateMachine.SwitchToState(state, 0);
+					unitState.Unit.StateMachine.SwitchToState(state, (int)UnitState.Idle);
 					return true;
 				}
 
 				if(!IsInRange(unitState.Unit))
 				{
-					unitState.Unit.StateMachine.SwitchToState(state, 1);
+					unitState.Unit.StateMachine.SwitchToState(state, (int)UnitState.EngageEnemy);
 					return true;
 				}
 

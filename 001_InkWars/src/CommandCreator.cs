@@ -143,9 +143,9 @@ namespace InkWars
 				CustomVertex.PositionColored[] vertices = (CustomVertex.PositionColored[])vb.Lock(0, LockFlags.Discard);
 				try
 				{
-					for(int i = 0, j = 0; i < points3D.Count; i++, j++)
+					for(int i = 0; i < points3D.Count; i++)
 					{
-						vertices[i].Position = (Vector3)points3D[j];
+						vertices[i].Position = (Vector3)points3D[i];
 						vertices[i].Color = InkWell.ColorMap[(int)color];
 					}
 				}
@@ -238,7 +238,7 @@ namespace InkWars
 		public Point CursorPos;
 		InkColor color;
 		static CommandCreator instance = null;
-		CommandCircle[] commandCircles = new CommandCircle[4];
+		CommandCircle[] commandCircles = new CommandCircle[InkWellDefinition.NUM_INK_COLORS];
 		public bool GestureMode = false;
 
 		void ResetCommand()
@@ -260,7 +260,7 @@ namespace InkWars
 
 			nearPoint = Vector3.TransformCoordinate(nearPoint, matInverseViewProjection);
 			farPoint = Vector3.TransformCoordinate(farPoint, matInverseViewProjection);
-			for(int i = 0; i < 6; i++)
+			for(int i = 0; i < World.NUM_FACES; i++)
 			{
 				if(World.Instance.Faces[i].Visible)
 				{

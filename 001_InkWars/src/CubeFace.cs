@@ -408,9 +408,9 @@ namespace InkWars
 
 			// Gas clouds show only while the player has units on this face, and they are updated
 			// even when nothing else is drawn.
-			for (int i2 = 0; i2 < gasClouds.Count; i2++)
+			for (i = 0; i < gasClouds.Count; i++)
 			{
-				((TearGasParticleSystem)gasClouds[i2]).Visible = 
+				((TearGasParticleSystem)gasClouds[i]).Visible = 
 					!noVisibleUnits;
 			}
 		}

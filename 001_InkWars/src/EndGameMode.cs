@@ -1,4 +1,5 @@
 using X3D;
+using XNetwork;
 using InkWars.User_Interfaces;
 
 namespace InkWars
@@ -42,13 +43,10 @@ namespace InkWars
 		public override bool BeginLoad()
 		{
 
-			GameStatsMessage statsMessage;
-
 			if (network.IsHost)
 			{
-				statsMessage = new GameStatsMessage(gameStats);
 				// Only the host sends stats; clients receive them through OnGameStatsReceived.
-				network.SendMessage(statsMessage, 0);
+				network.SendMessage(new GameStatsMessage(gameStats), enNetwork.AllPlayers);
 			}
 			 
 

@@ -29,12 +29,12 @@ namespace InkWars
 			// messages.
 			if(unitState.Unit.CurrentTarget.IsDead || (unitState.Unit.CubeFace.ID != unitState.Unit.CurrentTarget.CubeFace.ID))
 			{
-				unitState.Unit.StateMachine.SwitchToState(state, 0);
+				unitState.Unit.StateMachine.SwitchToState(state, (int)UnitState.Idle);
 				return;
 			}
 			if(IsInRange(unitState.Unit))
 			{
-				unitState.Unit.StateMachine.SwitchToState(state, 2);
+				unitState.Unit.StateMachine.SwitchToState(state, (int)UnitState.Attack);
 				return;
 			}
 			
@@ -42,7 +42,7 @@ namespace InkWars
 			Command newCommand = FindApplicableCommand(unitState.Unit);
 			if(newCommand != null)
 			{
-				unitState.Unit.StateMachine.SwitchToState(state, 0);
+				unitState.Unit.StateMachine.SwitchToState(state, (int)UnitState.Idle);
 				return;
 			}
 			// Retargets each frame to the best visible unit. If one is found this also switches to

@@ -35,7 +35,7 @@ namespace InkWars
 			// Check whether we need to interrupt our current state because of a new command
 			if(FindApplicableCommand(unit) != null)
 			{
-				unit.StateMachine.SwitchToState(state, 0);
+				unit.StateMachine.SwitchToState(state, (int)UnitState.Idle);
 				return;
 			}
 			if((unit.CurrentCommand.Type == CommandType.AttackMove) && FindTarget(unit, state))
@@ -82,7 +82,7 @@ namespace InkWars
 		/// </summary>
 		protected virtual void OnEndOfPath(Unit unit, UnitStateMachineState state)
 		{
-			unit.StateMachine.SwitchToState(state, 0);
+			unit.StateMachine.SwitchToState(state, (int)UnitState.Idle);
 		}
 	}
 }

@@ -33,8 +33,7 @@ namespace InkWars
         
         public override uint ReadFromBuffer(ref IntPtr buffer)
         {
-            uint bytes = this.gameStats.ReadFromBuffer(ref buffer);
-            return bytes;
+            return this.gameStats.ReadFromBuffer(ref buffer);
         }
     }
 }

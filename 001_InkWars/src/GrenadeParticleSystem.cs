@@ -73,9 +73,9 @@ namespace InkWars
 				angles += angularVelocities;
 				// Each angle is reset to 0 once it passes a full turn, so it stays within about 0
 				// to 2π plus one step.
-				if (angles.X > 2*(float)Math.PI) angles.X = 0;
-				if (angles.Y > 2*(float)Math.PI) angles.Y = 0;
-				if (angles.Z > 2*(float)Math.PI) angles.Z = 0;
+				if (angles.X > Angle.TwoPI) angles.X = 0;
+				if (angles.Y > Angle.TwoPI) angles.Y = 0;
+				if (angles.Z > Angle.TwoPI) angles.Z = 0;
 
 				Matrix rotationMatrix = Matrix.RotationYawPitchRoll(angles.Y, angles.X, angles.Z);
 				ModelInstance.WorldTransform = Matrix.Multiply(rotationMatrix, Matrix.Translation(Position));

@@ -429,22 +429,22 @@ namespace InkWars
 					// Up and Down ask every peer to change the time step by 1/30 s,
 					// CommandFrameDelay frames ahead. The cast throws if the current mode is not a
 					// MultiplayerGameMode.
-					TimeStepUpdateMessage msg1 = new TimeStepUpdateMessage(
+					TimeStepUpdateMessage stepUpMsg = new TimeStepUpdateMessage(
 						enGameForm.CurrentGameMode.FrameNumber +
 							((MultiplayerGameMode)enGameForm.CurrentGameMode).CommandFrameDelay,
 						enGameForm.CurrentGameMode.TimeStep + 1.0f / 30.0f,
 						(int)((MultiplayerGameMode)enGameForm.CurrentGameMode).CommandFrameDelay);
-					Network.SendMessage(msg1, 0);
+					Network.SendMessage(stepUpMsg, enNetwork.AllPlayers);
 					args.Handled = true;
 					break;
 
 				case Keys.Down:
-					TimeStepUpdateMessage msg = new TimeStepUpdateMessage(
+					TimeStepUpdateMessage stepDownMsg = new TimeStepUpdateMessage(
 						enGameForm.CurrentGameMode.FrameNumber +
 							((MultiplayerGameMode)enGameForm.CurrentGameMode).CommandFrameDelay,
 						enGameForm.CurrentGameMode.TimeStep - 1.0f / 30.0f,
 						(int)((MultiplayerGameMode)enGameForm.CurrentGameMode).CommandFrameDelay);
-					Network.SendMessage(msg, 0);
+					Network.SendMessage(stepDownMsg, enNetwork.AllPlayers);
 					args.Handled = true;
 					break;
 	
@@ -514,7 +514,7 @@ namespace InkWars
 					enConsole.ShowCommandWindow = true;
 					args.Handled = true;
 					break;
-				case (byte)27:
+				case (byte)Keys.Escape:
 				{
 					args.Handled = true;
 					quit = true;
@@ -600,7 +600,7 @@ namespace InkWars
 			this.gameStats = gameStats;
 			// Six player slots are scanned, empty ones skipped; the first name equal to the
 			// reported winner is taken, and Winner stays unchanged if none matches.
-			for (int i = 0; i < 6; ++i)
+			for (int i = 0; i < Player.MAX_PLAYERS; ++i)
 			{
 				if (Player.Players[i] != null && Player.Players[i].Name == gameStats.Winner)
 				{

@@ -32,7 +32,7 @@ namespace InkWars
 					new MovingState(this)		// 1
 				};
 
-			Initialize(states, 0);
+			Initialize(states, (int)InkWellState.Stationary);
 		}
 	}
 }

@@ -125,8 +125,7 @@ namespace InkWars
 
 						// the second vertex trails one unit behind the beam, opposite to its direction of flight
 						Vector3 directionOfFlight = Vector3.Scale(Vector3.Normalize(beam.Velocity), -1);
-						Vector3 other = beam.Position + directionOfFlight;
-						vertices[2*i+1].Position = other;
+						vertices[2*i+1].Position = beam.Position + directionOfFlight;
 						vertices[2*i+1].Color = Color.Red.ToArgb();
 					}
 				} finally

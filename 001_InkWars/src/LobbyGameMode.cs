@@ -88,7 +88,7 @@ namespace InkWars
 			// Create the game for the server or connect to the server.
 			if (startServer)
 			{
-				enGameInfo gameInfo = new enGameInfo("Test", null, 6);
+				enGameInfo gameInfo = new enGameInfo("Test", null, Player.MAX_PLAYERS);
 				network.CreateSession(gameInfo, PlayerSettings.Instance.Port);
 			}
 			else if( host != null)

@@ -119,9 +119,7 @@ namespace InkWars
 
 		protected override enEffectPool CreateEffectPool()
 		{
-			enEffectPool	effectPool	= base.CreateEffectPool();
-
-			return effectPool;
+			return base.CreateEffectPool();
 		}
 
 		/// <summary>
@@ -143,21 +141,21 @@ namespace InkWars
 
 				switch ( gameMode.Mode )
 				{
-					case (int)StartGameMode.MODE_START_SKIRMISH:
+					case StartGameMode.MODE_START_SKIRMISH:
 						// Went to lobby from start menu.
 						// This time we are the 'host'.
 						return new LobbyGameMode(true, true);
 
-					case (int)StartGameMode.MODE_START_PLAY_MULTIPLAYER:
+					case StartGameMode.MODE_START_PLAY_MULTIPLAYER:
 						// Went to lobby from start menu.
 						// This time we need to find a host.
 						return new LobbyGameMode(gameMode.Host, gameMode.Network);
 					
-					case (int)StartGameMode.MODE_START_CREATE_MULTIPLAYER:
+					case StartGameMode.MODE_START_CREATE_MULTIPLAYER:
 						// Went to lobby from start menu.
 						// This time we are the 'host'.
 						return new LobbyGameMode(true, false);
-					case (int)StartGameMode.MODE_INSTRUCTIONS:
+					case StartGameMode.MODE_INSTRUCTIONS:
 						return new InstructionsGameMode();
 
 				}

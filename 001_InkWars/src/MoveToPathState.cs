@@ -35,7 +35,7 @@ namespace InkWars
 			// Check whether we need to interrupt our current state because of a new command
 			if(FindApplicableCommand(unitState.Unit) != null)
 			{
-				unitState.Unit.StateMachine.SwitchToState(state, 0);
+				unitState.Unit.StateMachine.SwitchToState(state, (int)UnitState.Idle);
 				return;
 			}
 			if((unitState.Unit.CurrentCommand.Type == CommandType.AttackMove) && FindTarget(unitState.Unit, state))
@@ -45,7 +45,7 @@ namespace InkWars
 			if((unitState.Unit.Position - unitState.Unit.PathPoint.Vector3).LengthSq() <= Unit.CLOSE_ENOUGH_FOR_PATHS_SQUARED)
 			{
 				unitState.Unit.OnThePath = true;
-				unitState.Unit.StateMachine.SwitchToState(state, 4);
+				unitState.Unit.StateMachine.SwitchToState(state, (int)UnitState.FollowPath);
 			}
 		}
 

@@ -56,7 +56,7 @@ namespace InkWars
                     }
                     else
                     {
-                        var readyMessage = new ReadyMessage(null);
+                        ReadyMessage readyMessage = new ReadyMessage(null);
                         SendMessage(readyMessage, HostNetworkID);
                     }
                 }
@@ -157,7 +157,7 @@ namespace InkWars
                 case MessageType.PlayerDropped: return new PlayerDroppedMessage((Player)sender);
                 case MessageType.GameStats: return new GameStatsMessage((Player) sender);
                 case MessageType.Sync: return new SyncMessage((Player) sender);
-            };
+            }
 
             return null;
         }
@@ -178,7 +178,7 @@ namespace InkWars
                 case MessageType.PlayerDropped: ProcessPlayerDroppedMessage((PlayerDroppedMessage)message); break;
                 case MessageType.GameStats: ProcessGameStatsMessage((GameStatsMessage) message); break;
                 case MessageType.Sync: ProcessSyncMessage((SyncMessage) message); break;
-            };
+            }
         }
 
         // Process welcome message
@@ -196,7 +196,7 @@ namespace InkWars
                 // Let everyone know our name
                 enConsole.WriteLine("Sending update to all players...");
                 UpdatePlayerMessage updateMsg = new UpdatePlayerMessage(msg.YourNetworkID, playerName);
-                SendMessage(updateMsg, 0);
+                SendMessage(updateMsg, AllPlayers);
             }
         }
 
@@ -386,7 +386,7 @@ namespace InkWars
             lock (players)
             {
                 PlayerDroppedMessage msg = new PlayerDroppedMessage(player.NetworkID);
-                this.SendMessage(msg, 0);
+                this.SendMessage(msg, AllPlayers);
                 readyPlayers.Remove(player);
 
                 Player winPlayer = (Player) player;
@@ -415,7 +415,7 @@ namespace InkWars
                 {
                     enConsole.WriteLine(String.Format("Everyone is loaded!"));
                     StartGameMessage startMsg = new StartGameMessage(1.0f / 30.0f);
-                    SendMessage(startMsg, 0);
+                    SendMessage(startMsg, AllPlayers);
                 }
             }
         }

@@ -19,7 +19,7 @@ namespace InkWars
 		/// <summary>
 		/// Indexed by the owner's StartingFace, so valid face IDs are 0 to 5.
 		/// </summary>
-		private enTexture[] textures = new enTexture[6];
+		private enTexture[] textures = new enTexture[World.NUM_FACES];
 
 		/// <summary>
 		/// -1 is never a face ID, so the first tag after BeginRender always binds a texture.

@@ -23,7 +23,7 @@ namespace InkWars
 				return true;
 
 			// Type 3 is the delayed message that Attack schedules for this same pirate.
-			if (msg.Type == 3)
+			if (msg.Type == (int)AIMessageType.FireLaser)
 			{
 				PirateUnit unit = ((PirateStateMachineState) state).Pirate;
 
@@ -52,7 +52,7 @@ namespace InkWars
 			// The beam is timed to appear at 80% of the strike time, so it shows just before the
 			// blow lands rather than when the animation starts.
 			enScheduler.Instance.SendDelayedAIMessage(
-				new enAIMessage(unit, 3, null), 
+				new enAIMessage(unit, (int)AIMessageType.FireLaser, null), 
 				unit,											// To
 				enGameForm.CurrentGameMode.CurrentTime +		// Delay
 				UnitDefinition.Pirate.AttackStrikeTime*0.8f);

@@ -25,7 +25,7 @@ namespace InkWars
 				// The state switch goes through the enAIObject view of the unit, as the other unit
 				// states do.
 				enAIObject aiObject = unit;
-				aiObject.StateMachine.SwitchToState(unit.StateMachineState, (int)UnitStateMachineState.MOVE_INK_WELL);
+				aiObject.StateMachine.SwitchToState(unit.StateMachineState, UnitStateMachineState.MOVE_INK_WELL);
 				return true;
 			}
 

@@ -53,7 +53,7 @@ namespace InkWars
 			if (pirate.CurrentTargetInkWell.IsDead || pirate.CubeFace.ID != pirate.CurrentTargetInkWell.CubeFace.ID ||
 				FindApplicableCommand(pirate) != null)
 			{
-				aiObject.StateMachine.SwitchToState(state, (int)UnitStateMachineState.IDLE);
+				aiObject.StateMachine.SwitchToState(state, UnitStateMachineState.IDLE);
 				return;
 			}
 
@@ -62,7 +62,7 @@ namespace InkWars
 			{
 				if (path.GetNextPoint(pirate.PathPoint) == null || pirate.PathPoint.Face.ID != pirate.CubeFace.ID)
 				{
-					aiObject.StateMachine.SwitchToState(state, (int)UnitStateMachineState.IDLE);
+					aiObject.StateMachine.SwitchToState(state, UnitStateMachineState.IDLE);
 					return;
 				}
 			}
@@ -98,9 +98,9 @@ namespace InkWars
 			// The target is on the far side of the well from the path point, one bounding radius
 			// out. For example, a well at (10,0,0), a path point at (0,0,0) and radius 2 give
 			// (12,0,0), so walking there pushes the well toward the path.
-			Vector3 unitVelocity = Vector3.Normalize(pirate.CurrentTargetInkWell.Position - pirate.PathPoint.Vector3);
-			unitVelocity = Vector3.Scale(unitVelocity, pirate.CurrentTargetInkWell.ModelInstance.Model.BoundingSphere.Radius);
-			return pirate.CurrentTargetInkWell.Position + unitVelocity;
+			Vector3 offset = Vector3.Normalize(pirate.CurrentTargetInkWell.Position - pirate.PathPoint.Vector3);
+			offset = Vector3.Scale(offset, pirate.CurrentTargetInkWell.ModelInstance.Model.BoundingSphere.Radius);
+			return pirate.CurrentTargetInkWell.Position + offset;
 		}
 		
 		// Handles the AI message

@@ -22,11 +22,11 @@ namespace InkWars
 			ArrayList al = GetCommonStates();
 			// RemoveAt followed by Insert at the same index keeps every other state number
 			// unchanged.
-			al.RemoveAt(0);
-			al.Insert(0, new PirateIdleState(this)); // overwrite IdleState
+			al.RemoveAt((int)PirateUnitState.Idle);
+			al.Insert((int)PirateUnitState.Idle, new PirateIdleState(this)); // overwrite IdleState
 
-			al.RemoveAt(2);
-			al.Insert(2, new PirateAttackState(this)); // overwrite AttackState
+			al.RemoveAt((int)PirateUnitState.Attack);
+			al.Insert((int)PirateUnitState.Attack, new PirateAttackState(this)); // overwrite AttackState
 
 			al.Add(new PirateMoveInkWellState(this));	// 6
 

@@ -245,7 +245,7 @@ namespace InkWars
 		/// </summary>
 		public void SpawnUnits()
 		{
-			for (int i = 0; this.CanHaveMoreUnits && i < 4; i++)
+			for (int i = 0; this.CanHaveMoreUnits && i < (int)UnitType.NumTypes; i++)
 			{
 				// Next(50) yields 0 to 49, so X and Z fall in -25 to 24.
 				Vector3 location = new Vector3(spawnRand.Next(50) - 25f, 0, spawnRand.Next(50) - 25f);
@@ -289,7 +289,7 @@ namespace InkWars
 		private bool isActive = true;
 		private bool isHuman = false;
 		private int numUnits = 0;
-		private int[] numUnitsByType = new int[4];
+		private int[] numUnitsByType = new int[(int)UnitType.NumTypes];
 		private ArrayList activeCommands = new ArrayList(10);
 		private ArrayList inkWells = new ArrayList(12);
 		private ArrayList inkWellsBeingCaptured = new ArrayList(12);
@@ -297,7 +297,7 @@ namespace InkWars
 		public int StartingFace = -1;
 		public PlayerStats PlayerStats = null;
 
-		public float[] InkReserves = new float[4];
+		public float[] InkReserves = new float[InkWellDefinition.NUM_INK_COLORS];
 
 		private static Player[] players = new Player[MAX_PLAYERS];
 		private static Player interactivePlayer = null;

@@ -16,24 +16,24 @@ namespace InkWars
 		private string playerName;
 
 		// Units
-		public int[] UnitsBuilt = new int[4];
+		public int[] UnitsBuilt = new int[InkWellDefinition.NUM_INK_COLORS];
 		/// <summary>
 		/// Every array has four slots indexed by ink color, the same index used for
 		/// MaxNumInkWellsOwnedByColor.
 		/// </summary>
-		public int[] UnitsKilled = new int[4];
-		public int[] UnitsLost = new int[4];
+		public int[] UnitsKilled = new int[InkWellDefinition.NUM_INK_COLORS];
+		public int[] UnitsLost = new int[InkWellDefinition.NUM_INK_COLORS];
 		public int NumZombieConversions = 0;
 		
 		// Inkwells
-		public int[] InkWellsLost = new int[4];
-		public int[] InkWellsDestroyed = new int[4];
-		public int[] MaxNumInkWellsOwnedByColor = new int[4];
+		public int[] InkWellsLost = new int[InkWellDefinition.NUM_INK_COLORS];
+		public int[] InkWellsDestroyed = new int[InkWellDefinition.NUM_INK_COLORS];
+		public int[] MaxNumInkWellsOwnedByColor = new int[InkWellDefinition.NUM_INK_COLORS];
 		public int MaxInkWellsOwned = 0;
 
 		// Ink
-		public float[] InkProduced = new float[4];
-		public float[] InkSpent = new float[4];
+		public float[] InkProduced = new float[InkWellDefinition.NUM_INK_COLORS];
+		public float[] InkSpent = new float[InkWellDefinition.NUM_INK_COLORS];
 
 		#endregion
 

@@ -58,35 +58,35 @@ namespace InkWars
 			{
 				int VertexNum = 0;
 				// the fill
-				verts[VertexNum].Position = new Vector3(-WIDTH/2, HEIGHT_DIV_2, 0.0f);
+				verts[VertexNum].Position = new Vector3(-WIDTH_DIV_2, HEIGHT_DIV_2, 0.0f);
 				verts[VertexNum++].Color = color.ToArgb();
 
 				// The bar's right edge is at -3 + progress*6, so progress 0.5 ends at 0; values
 				// outside 0 to 1 go past the frame.
-				verts[VertexNum].Position = new Vector3(-WIDTH/2 + progress*WIDTH, HEIGHT_DIV_2, 0.0f);
+				verts[VertexNum].Position = new Vector3(-WIDTH_DIV_2 + progress*WIDTH, HEIGHT_DIV_2, 0.0f);
 				verts[VertexNum++].Color = color.ToArgb();
 
-				verts[VertexNum].Position = new Vector3(-WIDTH/2 + progress*WIDTH, -HEIGHT_DIV_2, 0.0f);
+				verts[VertexNum].Position = new Vector3(-WIDTH_DIV_2 + progress*WIDTH, -HEIGHT_DIV_2, 0.0f);
 				verts[VertexNum++].Color = color.ToArgb();
 
-				verts[VertexNum].Position = new Vector3(-WIDTH/2, -HEIGHT_DIV_2, 0.0f);
+				verts[VertexNum].Position = new Vector3(-WIDTH_DIV_2, -HEIGHT_DIV_2, 0.0f);
 				verts[VertexNum++].Color = color.ToArgb();
 
 				// the border
-				verts[VertexNum].Position = new Vector3(-WIDTH/2, HEIGHT_DIV_2, -0.01f);
+				verts[VertexNum].Position = new Vector3(-WIDTH_DIV_2, HEIGHT_DIV_2, -0.01f);
 				verts[VertexNum++].Color = Color.Black.ToArgb();
 
-				verts[VertexNum].Position = new Vector3(WIDTH/2, HEIGHT_DIV_2, -0.01f);
+				verts[VertexNum].Position = new Vector3(WIDTH_DIV_2, HEIGHT_DIV_2, -0.01f);
 				verts[VertexNum++].Color = Color.Black.ToArgb();
 
-				verts[VertexNum].Position = new Vector3(WIDTH/2, -HEIGHT_DIV_2, -0.01f);
+				verts[VertexNum].Position = new Vector3(WIDTH_DIV_2, -HEIGHT_DIV_2, -0.01f);
 				verts[VertexNum++].Color = Color.Black.ToArgb();
 
-				verts[VertexNum].Position = new Vector3(-WIDTH/2, -HEIGHT_DIV_2, -0.01f);
+				verts[VertexNum].Position = new Vector3(-WIDTH_DIV_2, -HEIGHT_DIV_2, -0.01f);
 				verts[VertexNum++].Color = Color.Black.ToArgb();
 
 				// Repeats the first corner so the line strip closes the rectangle.
-				verts[VertexNum].Position = new Vector3(-WIDTH/2, HEIGHT_DIV_2, -0.01f);
+				verts[VertexNum].Position = new Vector3(-WIDTH_DIV_2, HEIGHT_DIV_2, -0.01f);
 				verts[VertexNum++].Color = Color.Black.ToArgb();
 			} finally
 			{

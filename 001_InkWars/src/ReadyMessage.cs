@@ -20,9 +20,7 @@ namespace InkWars
 
         public override uint WriteToBuffer(ref IntPtr buffer)
         {
-            uint bytes = base.WriteToBuffer(ref buffer);
-
-            return bytes;
+            return base.WriteToBuffer(ref buffer);
         }
 
         public override uint ReadFromBuffer(ref IntPtr buffer)

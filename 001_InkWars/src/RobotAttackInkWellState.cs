@@ -23,7 +23,7 @@ namespace InkWars
 			
 			// Send an AI message telling the ink well we're attacking it, and start attacking
 			enScheduler.Instance.SendAIMessage(
-				new enAIMessage(stateMachineState.Robot, 0, stateMachineState.Robot), 
+				new enAIMessage(stateMachineState.Robot, enAIMessage.MSG_UNIT_ENGAGED, stateMachineState.Robot), 
 				stateMachineState.Robot.CurrentTargetInkWell);
 			Attack(stateMachineState.Robot);
 		}
@@ -41,7 +41,7 @@ namespace InkWars
 			if (base.OnMessageReceived(state, msg))
 				return true;
 			
-			if (msg.Type == 2)
+			if (msg.Type == enAIMessage.MSG_UNIT_ATTACK)
 			{
 				// Assumes CurrentTargetInkWell is still set, since the engage state put it there
 				// before switching here.
@@ -53,7 +53,7 @@ namespace InkWars
 					robotState.Robot.CubeFace.ID != robotState.Robot.CurrentTargetInkWell.CubeFace.ID)
 				{
 					enAIObject aiObject = robotState.Robot;
-					aiObject.StateMachine.SwitchToState(state, (int)UnitStateMachineState.IDLE);
+					aiObject.StateMachine.SwitchToState(state, UnitStateMachineState.IDLE);
 				}
 				else
 				{
@@ -64,7 +64,7 @@ namespace InkWars
 					if (newCommand != null)
 					{
 						enAIObject aiObject = robotState.Unit;
-						aiObject.StateMachine.SwitchToState(state, (int)UnitStateMachineState.IDLE);
+						aiObject.StateMachine.SwitchToState(state, UnitStateMachineState.IDLE);
 					}
 						// If we're not in range, go back to engaging the ink well
 					else if ((robotState.Robot.Position - robotState.Robot.CurrentTargetInkWell.Position).LengthSq() > 
@@ -73,7 +73,7 @@ namespace InkWars
 						// Range counts the well's size: the squared attack range plus the well's
 						// squared radius is compared with the squared distance.
 						enAIObject aiObject = robotState.Robot;
-						aiObject.StateMachine.SwitchToState(state, (int)UnitStateMachineState.ENGAGE_INK_WELL);
+						aiObject.StateMachine.SwitchToState(state, UnitStateMachineState.ENGAGE_INK_WELL);
 					}
 					else
 						Attack(robotState.Robot);

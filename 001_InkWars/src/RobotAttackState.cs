@@ -21,7 +21,7 @@ namespace InkWars
 			if (base.OnMessageReceived(state, msg))
 				return true;
 			
-			if (msg.Type == 4)
+			if (msg.Type == (int)AIMessageType.FireTearGas)
 			{
 				// Type 4 arrives after a delay, so by then the target may be dead; that message is
 				// then used up with no effect.

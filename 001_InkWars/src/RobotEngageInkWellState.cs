@@ -52,7 +52,7 @@ namespace InkWars
 				// A well that has left this face can't be reached from here, so the robot gives up
 				// and goes idle.
 				enAIObject aiObject = robotState.Robot;
-				aiObject.StateMachine.SwitchToState(state, (int)UnitStateMachineState.IDLE);
+				aiObject.StateMachine.SwitchToState(state, UnitStateMachineState.IDLE);
 			}
 			// Enter state and attack the well if we are close enough to it
 			else if ((robotState.Robot.Position - robotState.Robot.CurrentTargetInkWell.Position).LengthSq() <= 
@@ -61,7 +61,7 @@ namespace InkWars
 				// This uses the same range rule as RobotAttackInkWellState, so the attack state
 				// does not send the robot straight back.
 				enAIObject aiObject = robotState.Robot;
-				aiObject.StateMachine.SwitchToState(state, (int)UnitStateMachineState.ATTACK_INK_WELL);
+				aiObject.StateMachine.SwitchToState(state, UnitStateMachineState.ATTACK_INK_WELL);
 			}
 			else
 			{
@@ -71,7 +71,7 @@ namespace InkWars
 				{
 					// Going idle lets the idle state start the new command.
 					enAIObject aiObject = robotState.Unit;
-					aiObject.StateMachine.SwitchToState(state, (int)UnitStateMachineState.IDLE);
+					aiObject.StateMachine.SwitchToState(state, UnitStateMachineState.IDLE);
 				}
 				else
 					// Change our velocity and rotation to be heading toward our target

@@ -19,8 +19,8 @@ namespace InkWars
 		{
 			// Bumping into a unit that is engaging or attacking a well means the queue ahead has
 			// reached the goal. If this path ends on a well, the robot joins in from here.
-			if (other.StateMachineState.CurrentState == (int)UnitStateMachineState.ATTACK_INK_WELL ||
-				other.StateMachineState.CurrentState == (int)UnitStateMachineState.ENGAGE_INK_WELL)
+			if (other.StateMachineState.CurrentState == UnitStateMachineState.ATTACK_INK_WELL ||
+				other.StateMachineState.CurrentState == UnitStateMachineState.ENGAGE_INK_WELL)
 			{
 				// Assumes CurrentCommand is a MoveCommand whenever this state is active.
 				MoveCommand moveCommand = (MoveCommand) unit.CurrentCommand;
@@ -29,7 +29,7 @@ namespace InkWars
 					((RobotUnit) unit).CurrentTargetInkWell = moveCommand.Path.EndingInkWell;
 
 					enAIObject aiObject = unit;
-					aiObject.StateMachine.SwitchToState(unit.StateMachineState, (int)UnitStateMachineState.ENGAGE_INK_WELL);
+					aiObject.StateMachine.SwitchToState(unit.StateMachineState, UnitStateMachineState.ENGAGE_INK_WELL);
 					return true;
 				}
 			}
@@ -53,7 +53,7 @@ namespace InkWars
 				// The target well must be set before the switch, because the engage state reads it
 				// when it is entered.
 				enAIObject aiObject = unit;
-				aiObject.StateMachine.SwitchToState(state, (int)UnitStateMachineState.ENGAGE_INK_WELL);
+				aiObject.StateMachine.SwitchToState(state, UnitStateMachineState.ENGAGE_INK_WELL);
 			}
 		}
 	}

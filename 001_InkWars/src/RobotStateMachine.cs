@@ -23,14 +23,14 @@ namespace InkWars
 			ArrayList al = GetCommonStates();
 			// Each replacement is a remove then insert at one index, so the order of these pairs
 			// does not shift any state numbers.
-			al.RemoveAt(4);
-			al.Insert(4, new RobotFollowPathState(this));	// 4
+			al.RemoveAt((int)RobotUnitState.FollowPath);
+			al.Insert((int)RobotUnitState.FollowPath, new RobotFollowPathState(this));	// 4
 
-			al.RemoveAt(1);
-			al.Insert(1, new RobotEngageEnemyState(this));	// 1
+			al.RemoveAt((int)RobotUnitState.EngageEnemy);
+			al.Insert((int)RobotUnitState.EngageEnemy, new RobotEngageEnemyState(this));	// 1
 
-			al.RemoveAt(2);
-			al.Insert(2, new RobotAttackState(this));		// 2
+			al.RemoveAt((int)RobotUnitState.Attack);
+			al.Insert((int)RobotUnitState.Attack, new RobotAttackState(this));		// 2
 
 			al.Add(new RobotEngageInkWellState(this));		// 6
 			al.Add(new RobotAttackInkWellState(this));		// 7

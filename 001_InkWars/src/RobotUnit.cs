@@ -14,7 +14,7 @@ namespace InkWars
 		// Sounds
 		public enSound gasSound = null;
 		/// <summary>
-		/// The extra true flag used for the walk sound is shown nowhere else.
+		/// Loops while the robot follows a path.
 		/// </summary>
 		public enSound walkSound = null;
 		public enSound attackInkSound = null;

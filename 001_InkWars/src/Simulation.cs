@@ -3,6 +3,7 @@ using System.Collections;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using X3D;
+using XNetwork;
 
 namespace InkWars
 {
@@ -304,7 +305,7 @@ namespace InkWars
 			{
 				// Sending happens every call, even on frames where no commands ran, so queued
 				// commands leave without delay.
-				gameMode.Network.SendMessage((enMessage)pendingCommands[i], 0);
+				gameMode.Network.SendMessage((enMessage)pendingCommands[i], enNetwork.AllPlayers);
 			}
 
 			pendingCommands.Clear();
@@ -324,7 +325,7 @@ namespace InkWars
 
 			// This loop assumes six players, one per face, and indexes Players directly rather
 			// than using NumPlayers.
-			for (int i = 0; i < 6; i++)
+			for (int i = 0; i < Player.MAX_PLAYERS; i++)
 			{
 				// All players go through the same methods for updating, even though
 				// regenration and spawning are only used on the host

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using Microsoft.DirectX;
 using X3D;
+using XNetwork;
 
 namespace InkWars
 {
@@ -94,7 +95,7 @@ namespace InkWars
 					msg.AddDeadWorldObject((WorldObject)deadObjs[i]);
 				}
 
-				gameMode.Network.SendMessage(msg, 0);
+				gameMode.Network.SendMessage(msg, enNetwork.AllPlayers);
 			}
 
 			newUnits.Clear();

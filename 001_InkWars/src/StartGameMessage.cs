@@ -35,9 +35,7 @@ namespace InkWars
 
 		public override uint ReadFromBuffer(ref IntPtr buffer)
 		{
-			uint bytes = enHelpers.Deserialize(ref buffer, ref timeStep);
-
-			return bytes;
+			return enHelpers.Deserialize(ref buffer, ref timeStep);
 		}
 	}
 }

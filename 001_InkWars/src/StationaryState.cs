@@ -39,7 +39,7 @@ namespace InkWars
 				if((unit.Type == UnitType.Pirate) && object.ReferenceEquals(inkWellState.InkWell, ((PirateUnit)unit).CurrentTargetInkWell) && ((PirateUnit)unit).IsPushing)
 				{
 					// State 1 is MovingState.
-					inkWellState.InkWell.StateMachine.SwitchToState(state, 1);
+					inkWellState.InkWell.StateMachine.SwitchToState(state, (int)InkWellState.Moving);
 					break;
 				}
 			}

@@ -73,9 +73,7 @@ namespace InkWars
 		public override uint ReadFromBuffer(ref IntPtr buffer)
 		{
 			// Reads only this message's own payload, in the same order WriteToBuffer wrote it.
-			uint retval = enHelpers.Deserialize(ref buffer, ref minTimeStep);
-
-			return retval;
+			return enHelpers.Deserialize(ref buffer, ref minTimeStep);
 		}
 
 		#endregion

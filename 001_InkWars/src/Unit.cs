@@ -273,11 +273,11 @@ namespace InkWars
 			{
 				// Between different types, a busy unit beats an idle one. After that the more
 				// recent command wins, and then the lower ID.
-				if (StateMachineState.CurrentState != (int)UnitStateMachineState.IDLE &&
-					other.StateMachineState.CurrentState == (int)UnitStateMachineState.IDLE)
+				if (StateMachineState.CurrentState != UnitStateMachineState.IDLE &&
+					other.StateMachineState.CurrentState == UnitStateMachineState.IDLE)
 					return true;
-				else if (StateMachineState.CurrentState == (int)UnitStateMachineState.IDLE &&
-					other.StateMachineState.CurrentState != (int)UnitStateMachineState.IDLE)
+				else if (StateMachineState.CurrentState == UnitStateMachineState.IDLE &&
+					other.StateMachineState.CurrentState != UnitStateMachineState.IDLE)
 					return false;
 				else if (LastCommandStartTime > other.LastCommandStartTime)
 					return true;

@@ -94,11 +94,11 @@ namespace InkWars
 			{
 				case CommandType.Move:
 				case CommandType.AttackMove:
-					unit.StateMachine.SwitchToState(unit.StateMachineState, 3);
+					unit.StateMachine.SwitchToState(unit.StateMachineState, (int)UnitState.MoveToPath);
 					break;
 				case CommandType.Rally:
 				case CommandType.Attack:
-					unit.StateMachine.SwitchToState(unit.StateMachineState, 5);
+					unit.StateMachine.SwitchToState(unit.StateMachineState, (int)UnitState.MoveToRallyPoint);
 					break;
 			}
 			return true;
@@ -164,7 +164,7 @@ namespace InkWars
 		protected virtual void SetRotationMatrix(Unit unit)
 		{
 			// Idle units (state 0) keep their facing.
-			if(unit.StateMachineState.CurrentState == 0)
+			if(unit.StateMachineState.CurrentState == (int)UnitState.Idle)
 				return;
 
 			// Units following a path leader copy its facing.
@@ -192,7 +192,7 @@ namespace InkWars
 			{
 				TargetComparer.Sort(targets, unit);
 				unit.CurrentTarget = (Unit)targets[0];
-				unit.StateMachine.SwitchToState(state, 1);
+				unit.StateMachine.SwitchToState(state, (int)UnitState.EngageEnemy);
 				return true;
 			}
 

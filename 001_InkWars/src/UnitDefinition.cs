@@ -69,7 +69,7 @@ namespace InkWars
 		/// <summary>
 		/// One slot per unit type, indexed by the UnitType value cast to int.
 		/// </summary>
-		private static UnitDefinition[] defs = new UnitDefinition[4];
+		private static UnitDefinition[] defs = new UnitDefinition[(int)UnitType.NumTypes];
 
 		/// <summary>
 		/// Squared so callers can compare against squared distances without a square root; a range

@@ -278,7 +278,7 @@ namespace InkWars
 				read += enHelpers.Deserialize(ref buffer, ref x);
 				read += enHelpers.Deserialize(ref buffer, ref y);
 				read += enHelpers.Deserialize(ref buffer, ref z);
-				if(faceID >= 6)
+				if(faceID >= World.NUM_FACES)
 					throw new Exception("Invalid face ID in path data");
 				AddPoint(World.Instance.Faces[faceID], new Vector3(x, y, z));
 			}

@@ -8,21 +8,21 @@ namespace InkWars
 	/// </summary>
 	public abstract class UnitStateMachine : enStateMachine
 	{
-		private static UnitStateMachine[] stateMachines = new UnitStateMachine[4];
+		private static UnitStateMachine[] stateMachines = new UnitStateMachine[(int)UnitType.NumTypes];
 
-		public static PirateStateMachine Pirate { get { return (PirateStateMachine)stateMachines[0]; } }
-		public static NinjaStateMachine Ninja { get { return (NinjaStateMachine)stateMachines[1]; } }
-		public static RobotStateMachine Robot { get { return (RobotStateMachine)stateMachines[2]; } }
-		public static ZombieStateMachine Zombie { get { return (ZombieStateMachine)stateMachines[3]; } }
+		public static PirateStateMachine Pirate { get { return (PirateStateMachine)stateMachines[(int)UnitType.Pirate]; } }
+		public static NinjaStateMachine Ninja { get { return (NinjaStateMachine)stateMachines[(int)UnitType.Ninja]; } }
+		public static RobotStateMachine Robot { get { return (RobotStateMachine)stateMachines[(int)UnitType.Robot]; } }
+		public static ZombieStateMachine Zombie { get { return (ZombieStateMachine)stateMachines[(int)UnitType.Zombie]; } }
 
 		protected abstract State[] GetStates();
 
 		public static void Create()
 		{
-			stateMachines[0] = new PirateStateMachine();
-			stateMachines[1] = new NinjaStateMachine();
-			stateMachines[2] = new RobotStateMachine();
-			stateMachines[3] = new ZombieStateMachine();
+			stateMachines[(int)UnitType.Pirate] = new PirateStateMachine();
+			stateMachines[(int)UnitType.Ninja] = new NinjaStateMachine();
+			stateMachines[(int)UnitType.Robot] = new RobotStateMachine();
+			stateMachines[(int)UnitType.Zombie] = new ZombieStateMachine();
 		}
 
 		protected UnitStateMachine()

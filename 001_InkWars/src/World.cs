@@ -16,11 +16,11 @@ namespace InkWars
 		//===========================================================================
 		//	Constants
 		//===========================================================================
-		public const float SIZE = 100f;
 		/// <summary>
 		/// Edge length of the cube; faces are built at plus or minus half of this, so 100 puts
 		/// every face 50 units from the origin.
 		/// </summary>
+		public const float SIZE = 100f;
 		public const int NUM_FACES = 6;
 		public const float DOODLE_BIAS = 0.0005f;
 		public const float COMMAND_CIRCLE_BIAS = 0.01f;
@@ -179,7 +179,7 @@ namespace InkWars
 			MultiplayerGameMode mpGameMode = (MultiplayerGameMode)enGameForm.CurrentGameMode;
 
 			//Render faces
-			for (int i = 0; i < 6; ++i)
+			for (int i = 0; i < NUM_FACES; ++i)
 			{
 				if (faces[i].Visible)
 				{

@@ -242,9 +242,7 @@ namespace InkWars
                     {
                         networkIDs[i] = Player.Players[i].NetworkID;
                     }
-                    LoadGameMessage loadGameMessage;
-                    loadGameMessage = new LoadGameMessage(networkIDs);
-                    lobbyGameMode.Network.SendMessage(loadGameMessage, 0);
+                    lobbyGameMode.Network.SendMessage(new LoadGameMessage(networkIDs), enNetwork.AllPlayers);
                 }
             }
 
@@ -314,7 +312,7 @@ namespace InkWars
 
                 // The lookup must find this ID, because its Name is read next.
                 Player player =
-                        (Player)(object)sender.FindPlayerByNetworkID(playerNetworkID);
+                        (Player)sender.FindPlayerByNetworkID(playerNetworkID);
 
                 players.AddItem(player.Name, playerNetworkID);
             }
