@@ -219,7 +219,7 @@ namespace InkWars
 					args.Handled = true;
 					break;
 				// 27 is Escape; it sets quit, so the next Update returns true and ends the mode.
-				case (byte)27:
+				case (byte)Keys.Escape:
 					args.Handled = true;
 					quit = true;
 					break;
