@@ -1,6 +1,6 @@
 /*
  * A small replacement for the RakNet networking library, written for this project.
- * It offers only what 003_XNetwork/src/Module.cs declares: a peer on one UDP socket with a
+ * It offers only what XNetwork/src/Module.cs declares: a peer on one UDP socket with a
  * thread of its own, reached through NativeInvoke (a method number and a block of arguments).
  * It connects peers, answers the unconnected ping used to find hosts with a stored answer,
  * sends data to one connection or to all (cut into pieces of FRAG bytes and joined again on the
